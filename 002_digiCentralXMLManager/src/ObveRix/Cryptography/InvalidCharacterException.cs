@@ -1,0 +1,11 @@
+using System;
+
+namespace ObveRix.Cryptography
+{
+    class InvalidCharacterException : ArgumentException
+    {
+        public InvalidCharacterException() : base()
+        {
+        }
+    }
+}

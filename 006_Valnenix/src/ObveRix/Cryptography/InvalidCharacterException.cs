@@ -1,0 +1,6 @@
+namespace ObveRix.Cryptography
+{
+	internal class InvalidCharacterException : System.ArgumentException
+	{
+	}
+}

@@ -26,7 +26,12 @@ namespace digiCentral.DataStore
     {
         Off,
         Out,
-        In
+        In,
+        Undefined = Off,
+        ClockedOff = Off,
+        ClockedOn = In,
+        Work = In,
+        Break = Out
     }
 
     /// <summary>
@@ -36,6 +41,7 @@ namespace digiCentral.DataStore
     public enum ClockAdjust
     {
         None = 0,
+        Disabled = None,
         Drive = 128,
         Work = 64,
         Available = 32,
@@ -50,6 +56,9 @@ namespace digiCentral.DataStore
         VU,
         Technical,
         Slot1,
-        Slot2
+        Slot2,
+        Activity,
+        OverviewDataInfo,
+        OverviewDownload
     }
 }

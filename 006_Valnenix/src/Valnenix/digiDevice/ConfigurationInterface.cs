@@ -497,7 +497,7 @@ namespace Valnenix.digiDevice
 
         #region CustomXMLSerializer
 
-        public System.Xml.Schema.XmlSchema GetSchema()
+        public global::System.Xml.Schema.XmlSchema GetSchema()
         {
             return (null);
         }
@@ -506,12 +506,12 @@ namespace Valnenix.digiDevice
         /// Replaces the block with whatever the element's hex decodes to. The length is not checked
         /// against maxSize, so a short element leaves later offsets out of range.
         /// </summary>
-        public void ReadXml(System.Xml.XmlReader reader)
+        public void ReadXml(global::System.Xml.XmlReader reader)
         {
             data = ByteArray.FromHexString(reader.ReadElementContentAsString());
         }
 
-        public void WriteXml(System.Xml.XmlWriter writer)
+        public void WriteXml(global::System.Xml.XmlWriter writer)
         {
             // Writes text content only. The serializer supplies the enclosing element that ReadXml
             // later consumes.
@@ -818,17 +818,17 @@ namespace Valnenix.digiDevice
 
         #region CustomXMLSerializer
 
-        public System.Xml.Schema.XmlSchema GetSchema()
+        public global::System.Xml.Schema.XmlSchema GetSchema()
         {
             return (null);
         }
 
-        public void ReadXml(System.Xml.XmlReader reader)
+        public void ReadXml(global::System.Xml.XmlReader reader)
         {
             data = ByteArray.FromHexString(reader.ReadElementContentAsString());
         }
 
-        public void WriteXml(System.Xml.XmlWriter writer)
+        public void WriteXml(global::System.Xml.XmlWriter writer)
         {
             writer.WriteString(ByteArray.ToHexString(data));
         }
@@ -855,17 +855,17 @@ namespace Valnenix.digiDevice
 
         #region CustomXMLSerializer
 
-        public System.Xml.Schema.XmlSchema GetSchema()
+        public global::System.Xml.Schema.XmlSchema GetSchema()
         {
             return (null);
         }
 
-        public void ReadXml(System.Xml.XmlReader reader)
+        public void ReadXml(global::System.Xml.XmlReader reader)
         {
             data = ByteArray.FromHexString(reader.ReadElementContentAsString());
         }
 
-        public void WriteXml(System.Xml.XmlWriter writer)
+        public void WriteXml(global::System.Xml.XmlWriter writer)
         {
             writer.WriteString(ByteArray.ToHexString(data));
         }
@@ -923,17 +923,17 @@ namespace Valnenix.digiDevice
 
         #region CustomXMLSerializer
 
-        public System.Xml.Schema.XmlSchema GetSchema()
+        public global::System.Xml.Schema.XmlSchema GetSchema()
         {
             return (null);
         }
 
-        public void ReadXml(System.Xml.XmlReader reader)
+        public void ReadXml(global::System.Xml.XmlReader reader)
         {
             data = ByteArray.FromHexString(reader.ReadElementContentAsString());
         }
 
-        public void WriteXml(System.Xml.XmlWriter writer)
+        public void WriteXml(global::System.Xml.XmlWriter writer)
         {
             writer.WriteString(ByteArray.ToHexString(data));
         }

@@ -1,6 +1,6 @@
 using System;
 using ObveRix.Cryptography;
-using Valnenix.digiDevice.Protocol;
+using static Valnenix.digiDevice.Protocol;
 using Valnenix.System;
 using Valnenix.Files;
 

@@ -627,7 +627,7 @@ namespace Valnenix.digiDevice
             // characters (55 bytes, which ends exactly at byte 60).
             data.SetRange(0, ByteArray.FromTimeReal((TimeReal)File.GetLastWriteTime(filename)));
             data[4] = (byte)1/* custom */;
-            data.SetRange(5, encoding.GetBytes(ObveRix.Utilities.StringHelper.Left(System.IO.Path.GetFileNameWithoutExtension(filename), 51) + ObveRix.Utilities.StringHelper.Left(System.IO.Path.GetExtension(filename), 4)));
+            data.SetRange(5, encoding.GetBytes(ObveRix.Utilities.StringHelper.Left(global::System.IO.Path.GetFileNameWithoutExtension(filename), 51) + ObveRix.Utilities.StringHelper.Left(global::System.IO.Path.GetExtension(filename), 4)));
             header = data.ToBytes();
           }
           else
@@ -674,7 +674,7 @@ namespace Valnenix.digiDevice
 
       int progressMinimum = 0;
       int freeBlocks = this.FreeBlocks();
-      using (System.IO.FileStream data = new FileStream(filename, FileMode.Open, FileAccess.Read, System.IO.FileShare.Read))
+      using (global::System.IO.FileStream data = new FileStream(filename, FileMode.Open, FileAccess.Read, global::System.IO.FileShare.Read))
       {
         if ((fileType == Types.UpgradeFirmware) && stripUpgradeFirmware)
         {
@@ -735,7 +735,7 @@ namespace Valnenix.digiDevice
     }
     private ushort UploadFirmwareSDFileSystem(string filename)
     {
-      using (System.IO.FileStream data = new FileStream(filename, FileMode.Open, FileAccess.Read, System.IO.FileShare.Read))
+      using (global::System.IO.FileStream data = new FileStream(filename, FileMode.Open, FileAccess.Read, global::System.IO.FileShare.Read))
       {
         int progressMinimum = 0;
         int progressLimit = (int)data.Length;
@@ -778,7 +778,7 @@ namespace Valnenix.digiDevice
     }
     private ushort UploadFileSDFileSystem(string filename, Types type, byte[] header)
     {
-      using (System.IO.FileStream data = new FileStream(filename, FileMode.Open, FileAccess.Read, System.IO.FileShare.Read))
+      using (global::System.IO.FileStream data = new FileStream(filename, FileMode.Open, FileAccess.Read, global::System.IO.FileShare.Read))
       {
         this.connection.RequestTimeout = 10;
         byte[] bytes = this.connection.ExecuteCommand(Protocol.SDFileCreate((int)data.Length, header));
@@ -1330,18 +1330,20 @@ namespace Valnenix.digiDevice
 
     public byte[] EEPROMRead(uint address, ushort length)
     {
-      return new byte[0];
+      return this.connection.ExecuteCommand(Protocol.EEPROMRead(address, length));
     }
     public void EEPROMWrite(uint address, byte[] data)
     {
+      this.connection.ExecuteCommand(Protocol.EEPROMWrite(address, data));
     }
     public void EEPROMWrite(byte[] data)
     {
+      this.connection.ExecuteCommand(Protocol.EEPROMWrite(data));
     }
 
     public byte[] I2CCommand(byte address, byte readLength, byte[] payload)
     {
-      return Array.Empty<byte>();
+      return this.connection.ExecuteCommand(Protocol.I2CCommand(address, readLength, payload));
     }
 
     public byte[] ConfigRead(byte section)

@@ -311,7 +311,7 @@ namespace Valnenix.digiDevice
         /// Generates an object from its XML representation.
         /// </summary>
         /// <param name="reader">The <see cref="T:System.Xml.XmlReader"/> stream from which the object is deserialized.</param>
-        public void ReadXml(System.Xml.XmlReader reader)
+        public void ReadXml(global::System.Xml.XmlReader reader)
         {
 
             // Replaces the whole block with the hex content of the element.
@@ -322,7 +322,7 @@ namespace Valnenix.digiDevice
         /// Converts an object into its XML representation.
         /// </summary>
         /// <param name="writer">The <see cref="T:System.Xml.XmlWriter"/> stream to which the object is serialized.</param>
-        public void WriteXml(System.Xml.XmlWriter writer)
+        public void WriteXml(global::System.Xml.XmlWriter writer)
         {
             // Serialized as one hex string.
             writer.WriteString(ByteArray.ToHexString(this.data));

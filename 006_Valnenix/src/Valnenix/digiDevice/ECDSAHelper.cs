@@ -40,7 +40,7 @@ namespace Valnenix.digiDevice
                 default:
                     // The format has only one placeholder, so the extra "domainParameters"
                     // argument is ignored. The message shows the rejected value itself.
-                    throw new System.ArgumentException(string.Format("Invalid value of {0}.", domainParameters, "domainParameters"));
+                    throw new global::System.ArgumentException(string.Format("Invalid value of {0}.", domainParameters, "domainParameters"));
             }
         }
 
@@ -78,7 +78,7 @@ namespace Valnenix.digiDevice
                     return 132;
 
                 default:
-                    throw new System.ArgumentException(string.Format("Invalid value of {0}.", domainParameters, "domainParameters"));
+                    throw new global::System.ArgumentException(string.Format("Invalid value of {0}.", domainParameters, "domainParameters"));
             }
         }
     }

@@ -97,6 +97,7 @@ namespace Valnenix.digiDevice
 
 	public enum EquipmentType
 	{
+		Unknown = -1,
 		Reserved = 0,
 		DriverCard,
 		WorkshopCard,
@@ -280,6 +281,11 @@ namespace Valnenix.digiDevice.Files
 		DriverCard,
 		VehicleUnit,
 		WorkshopCard,
+		// Protocol.OriginalFileCreate creates these with the 0x10 block flag; their codes are the
+		// free values after WorkshopCard.
+		DownloadInterrupt = 0x04,
+		Event = 0x05,
+		Fault = 0x06,
 		Custom = 0x0C,
 		PortableFirmware = 0x0B,
 		UpgradeFirmware = 0x0E,

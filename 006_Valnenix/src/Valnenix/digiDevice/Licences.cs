@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
 using ObveRix.Cryptography;
-using Valnenix.digiDevice.Protocol;
 using Valnenix.System;
 using Valnenix.Files;
 

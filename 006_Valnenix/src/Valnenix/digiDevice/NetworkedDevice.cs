@@ -385,16 +385,16 @@ namespace Valnenix.digiDevice
                 {
                     switch (buffer[1] / 16)
                     {
-                        case ((int)Protocol.Classes.Acknowedge):
+                        case ((int)Protocol.Instructions.Groups.Acknowledge):
                             ProcessInstructionAcknowledge();
                             break;
-                        case ((int)Protocol.Classes.DeviceProperties):
+                        case ((int)Protocol.Instructions.Groups.Device):
                             ProcessInstructionDevice();
                             break;
-                        case ((int)Protocol.Classes.Activity):
+                        case ((int)Protocol.Instructions.Groups.Task):
                             ProcessInstructionTask();
                             break;
-                        case ((int)Protocol.Classes.SplitFileAccess):
+                        case ((int)Protocol.Instructions.Groups.SplitFile):
                             ProcessInstructionSplitFile();
                             break;
                         default:
@@ -426,10 +426,10 @@ namespace Valnenix.digiDevice
             ByteArray data = new ByteArray(ByteArray.Subbyte(buffer, 4, ByteArray.ToUInt16(buffer, 2)));
             switch (buffer[1])
             {
-                case (byte)Protocol.Instructions.CLDHI:
+                case (byte)Protocol.Instructions.Device.Hi:
                     ProcessInstructionDeviceHi();
                     break;
-                case (byte)Protocol.Instructions.UPAU:
+                case (byte)Protocol.Instructions.Device.Authenticate:
                     {
                         if (ObveRix.Cryptography.Numeric.Decrypt(data.ToIA5String(0, 9)) == ByteArray.ToUInt24(ByteArray.FromTimeReal(this.ConnectedAt), 1))
                         {
@@ -439,11 +439,11 @@ namespace Valnenix.digiDevice
                         else
                         {
                             this.authenticated = false;
-                            this.Send(Protocol.AcknowledgeError((byte)Protocol.Instructions.UPAU, (byte)Protocol.AcknowledgeErrors.General));
+                            this.Send(Protocol.AcknowledgeError((byte)Protocol.Instructions.Device.Authenticate, (byte)Protocol.AcknowledgeErrors.General));
                         }
                     }
                      break;
-                case (byte)Protocol.Instructions.NEWTIME:
+                case (byte)Protocol.Instructions.Device.Date:
                     this.Send(Protocol.Acknowledge(ByteArray.FromTimeReal(DateTime.UtcNow)));
                      break;
                 default:
@@ -458,7 +458,7 @@ namespace Valnenix.digiDevice
             this.SerialNumber = data.ToIA5String(0, 8);
             if (String.IsNullOrEmpty(this.SerialNumber))
             {
-                this.Send(Protocol.AcknowledgeError((byte)0xD3, (byte)Protocol.AcknowledgeErrors.General));
+                this.Send(Protocol.AcknowledgeError((byte)Protocol.Instructions.Device.Hi, (byte)Protocol.AcknowledgeErrors.General));
             }
             else
             {
@@ -469,7 +469,7 @@ namespace Valnenix.digiDevice
         }
         private void ProcessInstructionTask()
         {
-            if (buffer[1] == (byte)Protocol.Instructions.TASKCHECK)
+            if (buffer[1] == (byte)Protocol.Instructions.Task.Check)
             {
                 ProcessInstructionTaskCheck();
             }
@@ -594,7 +594,7 @@ namespace Valnenix.digiDevice
         {
             if (String.IsNullOrEmpty(this.FirmwareUpgrade))
             {
-                this.Send(Protocol.AcknowledgeError((byte)Protocol.Instructions.GETDESCFILE, (byte)Protocol.AcknowledgeErrors.General));
+                this.Send(Protocol.AcknowledgeError((byte)Protocol.Instructions.SplitFile.Info, (byte)Protocol.AcknowledgeErrors.General));
             }
             else
             {
@@ -705,7 +705,7 @@ namespace Valnenix.digiDevice
 
             switch (buffer[1])
             {
-                case (byte)Protocol.Instructions.READFILESTART:
+                case (byte)Protocol.Instructions.SplitFile.Create:
                     {
                         if (this.SplitFileOpen(uid, FileTransferDirection.Upload))
                         {
@@ -727,7 +727,7 @@ namespace Valnenix.digiDevice
                         }
                     }
                     break;
-                case (byte)Protocol.Instructions.WRITEFILECONT:
+                case (byte)Protocol.Instructions.SplitFile.Write:
                     if (this.SplitFileCheck(uid, FileTransferDirection.Upload))
                     {
                         try
@@ -741,10 +741,10 @@ namespace Valnenix.digiDevice
                     }
 
                     break;
-                case (byte)Protocol.Instructions.GETDESCFILE:
+                case (byte)Protocol.Instructions.SplitFile.Info:
                     this.ProcessInstructionSplitFileInfo(uid);
                     break;
-                case (byte)Protocol.Instructions.READFILECONT:
+                case (byte)Protocol.Instructions.SplitFile.Read:
                     if (this.SplitFileCheck(uid, FileTransferDirection.Download))
                     {
                         try
@@ -757,7 +757,7 @@ namespace Valnenix.digiDevice
                         }
                     }
                     break;
-                case (byte)Protocol.Instructions.FILECLOSE:
+                case (byte)Protocol.Instructions.SplitFile.Complete:
                     {
                         string filePath = Path.Combine(this.workingDirectory, this.GetSplitFilename(this.SerialNumber, uid, FileTransferDirection.Download));
                         if (File.Exists(filePath))

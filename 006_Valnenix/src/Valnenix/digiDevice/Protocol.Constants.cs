@@ -81,6 +81,19 @@ namespace Valnenix.digiDevice
             public const byte Proxy = 0x73;
         }
 
+        /// <summary>
+        /// Error codes sent in an Acknowledge.Error reply, after the failing instruction byte.
+        /// </summary>
+        internal static class AcknowledgeErrors
+        {
+            public const byte General = 0x00;
+        }
+
+        /// <summary>
+        /// Error code for a split-file request whose UID names no open transfer.
+        /// </summary>
+        public const byte InvalidUidField = 0x05;
+
         internal static class Instructions
         {
             public static class Task

@@ -365,7 +365,7 @@ namespace Valnenix.digiDevice
         /// Generates an object from its XML representation.
         /// </summary>
         /// <param name="reader">The <see cref="T:System.Xml.XmlReader"/> stream from which the object is deserialized.</param>
-        public void ReadXml(System.Xml.XmlReader reader)
+        public void ReadXml(global::System.Xml.XmlReader reader)
         {
 
             // The whole block is replaced with the hex text of the element. Its length follows the
@@ -377,7 +377,7 @@ namespace Valnenix.digiDevice
         /// Converts an object into its XML representation.
         /// </summary>
         /// <param name="writer">The <see cref="T:System.Xml.XmlWriter"/> stream to which the object is serialized.</param>
-        public void WriteXml(System.Xml.XmlWriter writer)
+        public void WriteXml(global::System.Xml.XmlWriter writer)
         {
             // Writes the raw block as one hex string. ReadXml reads back exactly this format.
             writer.WriteString(ByteArray.ToHexString(this.data));

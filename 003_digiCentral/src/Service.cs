@@ -23,6 +23,7 @@ using ObveRix;
 using ObveRix.Cryptography;
 using ObveRix.Utilities;
 using digiCentral.DataStore;
+using ApplicationException = ObveRix.ApplicationException;
 
 namespace digiCentral
 {
@@ -209,7 +210,8 @@ namespace digiCentral
                     localAddress = IPAddress.IPv6Any;
                 threadListener = new Thread(BeginAcceptSocket);
                 listener = new TcpListener(localAddress, Properties.ApplicationSettings.Default.PortNumber);
-                listener.Server.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.IPv6Only, false);
+                if (localAddress.AddressFamily == AddressFamily.InterNetworkV6)
+                    listener.Server.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.IPv6Only, false);
                 listener.Start();
             }
             else if (Socket.OSSupportsIPv4)
@@ -233,7 +235,7 @@ namespace digiCentral
                 ipAddressText = localAddress.ToString();
             }
             threadBroadcast = new Thread(BeginBroadcastResponse);
-            broadcast = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            broadcast = new Socket(localAddress.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
             broadcast.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             broadcast.Bind(new IPEndPoint(localAddress, Properties.ApplicationSettings.Default.BroadcastPortNumber));
             Log.WriteLine(string.Format(Properties.Resources.RespondingOn, ipAddressText, Properties.ApplicationSettings.Default.BroadcastPortNumber));
@@ -857,7 +859,7 @@ namespace digiCentral
                         }
                     }
                     byte[] responseData = Encoding.Unicode.GetBytes(string.Join('\x00'.ToString(), assemblyStringList));
-                    Reply(state, Protocol.Acknowledge(ByteArray.Subbyte(responseData, 0, Math.Min(responseData.Length, 4095))));
+                    Reply(state, Protocol.Acknowledge(ByteArray.Subbyte(responseData, 0, Math.Min(responseData.Length, 4091))));
                     break;
                 case 0xDB:
                     ProcessInstructionBlacklist(state);
@@ -957,7 +959,7 @@ namespace digiCentral
             state.Authenticated = false;
             state.SerialNumber = data.ToIA5String(0, 8);
             if (string.IsNullOrEmpty(state.SerialNumber))
-                Reply(state, Protocol.AcknowledgeError(0xD1, Properties.ApplicationSettings.Default.UnauthorisedDeviceMessage));
+                Reply(state, Protocol.AcknowledgeError(0xD3, Properties.ApplicationSettings.Default.UnauthorisedDeviceMessage));
             else
             {
                 var device = DataStorage.Device;
@@ -1159,6 +1161,9 @@ namespace digiCentral
                     Log.WriteLine(string.Format(Properties.Resources.Blacklisting, requestSubnetMask));
                     Reply(state, Protocol.Acknowledge());
                     break;
+                default:
+                    Reply(state, Protocol.AcknowledgeFailure());
+                    break;
             }
         }
 
@@ -1242,6 +1247,9 @@ namespace digiCentral
                     }
                     Reply(state, Protocol.Acknowledge(ByteArray.FromUInt32(result)));
                     break;
+                default:
+                    Reply(state, Protocol.AcknowledgeFailure());
+                    break;
             }
         }
 
@@ -1279,6 +1287,9 @@ namespace digiCentral
                     Properties.ApplicationSettings.SaveSettings();
                     Log.WriteLine(string.Format(Properties.Resources.LogFilter, requestItem));
                     Reply(state, Protocol.Acknowledge());
+                    break;
+                default:
+                    Reply(state, Protocol.AcknowledgeFailure());
                     break;
             }
         }
@@ -1452,7 +1463,7 @@ namespace digiCentral
             string filename = state.Firmware.Filename;
             var fileInfo = new DeviceFile(filename);
             int length = fileInfo.Length;
-            if (fileInfo.Type == Valnenix.digiDevice.Files.Types.Firmware)
+            if (fileInfo.Type == Valnenix.digiDevice.Files.Types.UpgradeFirmware)
             {
                 var firmware = fileInfo.Firmware;
                 if (!firmware.IsChecksumCorrect())
@@ -1487,7 +1498,7 @@ namespace digiCentral
             string filename = state.Firmware.Filename;
             var fileInfo = new DeviceFile(filename);
             int length = fileInfo.Length;
-            if (fileInfo.Type == Valnenix.digiDevice.Files.Types.Firmware)
+            if (fileInfo.Type == Valnenix.digiDevice.Files.Types.UpgradeFirmware)
             {
                 var firmware = fileInfo.Firmware;
                 if (!firmware.IsChecksumCorrect())

@@ -509,7 +509,7 @@ namespace digiCentral
             int len = ByteArray.ToUInt16(data, 2) & 0x0FFF;
             bool zeroLength = (Packet[2] & 0x10) == 0x10;
             bool requestEncryption = (Packet[2] & 0x40) == 0x40;
-            if ((zeroLength && len == 0) || (requestEncryption && Encryption == Protocol.PacketEncryption.NoEncryption))
+            if ((zeroLength && len == 0) || (requestEncryption && Encryption == Protocol.PacketEncryption.None))
             {
                 data[2] |= 0x20;
                 data[data.Length - 1] = 0;

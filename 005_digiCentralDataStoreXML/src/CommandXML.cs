@@ -64,9 +64,9 @@ namespace digiCentral.DataStore.XML
                 var xmlDocument = new XmlDocument();
                 xmlDocument.Load(filename);
                 var xmlNode = xmlDocument.SelectSingleNode(String.Format("//Command[@id='{0}']", base.ID));
-                // Throws if the command or its reply attribute is missing; Open only selects
-                // commands whose reply is empty or absent.
-                xmlNode.Attributes["reply"].Value = ByteArray.ToHexString(response);
+                // Throws if the command is missing; a command without a reply attribute, which Open
+                // also selects, gets one.
+                ((XmlElement)xmlNode).SetAttribute("reply", ByteArray.ToHexString(response));
                 xmlDocument.Save(filename);
             }
         }

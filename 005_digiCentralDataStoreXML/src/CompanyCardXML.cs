@@ -33,11 +33,11 @@ namespace digiCentral.DataStore.XML
                 CardNumber = result.CardNumber;
                 CardExpiryDate = result.CardExpiryDate;
                 CompanyName = result.CompanyName;
+                FirstUse = result.FirstUse;
                 LastAccessed = DateTime.UtcNow;
                 Authorised = result.Authorised;
                 // A null host info keeps the value read from the file.
-                if (hostInfo != null)
-                    HostInfo = hostInfo;
+                HostInfo = hostInfo ?? result.HostInfo;
                 ErrorMessage = "";
                 Save();
             }

@@ -111,7 +111,7 @@ namespace digiCentral.DataStore.XML
 
         private void LoadNamingConventions(int value)
         {
-            comboBoxNamingConvention.DataSource = new NamingConventions();
+            comboBoxNamingConvention.DataSource = new Valnenix.digiDevice.NamingConventions();
             comboBoxNamingConvention.DisplayMember = "Description";
             comboBoxNamingConvention.ValueMember = "Index";
             // Set last, so the value is matched against the Index member.

@@ -275,12 +275,12 @@ namespace digiCentral.DataStore.XML
 
 			if (!string.IsNullOrEmpty(Slot1CardNumber))
 			{
-				SchedulesXML.CheckScheduledTaskOnCorrectDevice(SerialNumber, Slot1CardNumber, DownloadType.Slot1Card);
+				SchedulesXML.CheckScheduledTaskOnCorrectDevice(SerialNumber, Slot1CardNumber, DownloadType.Slot1);
 			}
 
 			if (!string.IsNullOrEmpty(Slot2CardNumber))
 			{
-				SchedulesXML.CheckScheduledTaskOnCorrectDevice(SerialNumber, Slot2CardNumber, DownloadType.Slot2Card);
+				SchedulesXML.CheckScheduledTaskOnCorrectDevice(SerialNumber, Slot2CardNumber, DownloadType.Slot2);
 			}
 
 			// Written last, so this record wins over anything the scan saved for the same serial

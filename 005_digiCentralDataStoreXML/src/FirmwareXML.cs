@@ -84,7 +84,7 @@ namespace digiCentral.DataStore.XML
 						break;
 					}
 				}
-				rootNode.RemoveChild(deviceNode);
+				if (deviceNode != null) rootNode.RemoveChild(deviceNode);
 				doc.Save(fullPath);
 			}
 		}

@@ -1,4 +1,8 @@
+#if SERVICE
+using digiCentral.Properties;
+#else
 using digiCentralConfigurationManager.Properties;
+#endif
 
 namespace digiCentral
 {

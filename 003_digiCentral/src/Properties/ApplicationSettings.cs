@@ -98,6 +98,7 @@ namespace digiCentral.Properties
             set
             {
                 pathAppData = value;
+                defaultInstance = new ApplicationSettings();
             }
         }
 

@@ -1323,7 +1323,7 @@ private void InitializeComponent()
 	System.Windows.Forms.Label label16;
 	System.Windows.Forms.Label label17;
 	System.Windows.Forms.Panel panelAboutLogo;
-	System.Windows.Forms.ComponentResourceManager resources = new System.Windows.Forms.ComponentResourceManager(typeof(Configuration));
+	System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Configuration));
 	System.Windows.Forms.ColumnHeader columnHeader5;
 	System.Windows.Forms.ColumnHeader columnHeader6;
 	System.Windows.Forms.ColumnHeader columnHeader7;

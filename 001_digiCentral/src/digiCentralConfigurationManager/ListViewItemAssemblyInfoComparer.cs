@@ -14,8 +14,8 @@ namespace digiCentralConfigurationManager {
 		/// others. Within each group the order is by text.
 		/// </summary>
 		public int Compare(ListViewItem x, ListViewItem y) {
-			bool xIsMatch = x.Text.StartsWith(new Service().ServiceName) | x.Text.StartsWith(ApplicationInfo.CompanyName);
-			bool yIsMatch = y.Text.StartsWith(new Service().ServiceName) | y.Text.StartsWith(ApplicationInfo.CompanyName);
+			bool xIsMatch = x.Text.StartsWith(new digiCentral.Service().ServiceName) | x.Text.StartsWith(ApplicationInfo.CompanyName);
+			bool yIsMatch = y.Text.StartsWith(new digiCentral.Service().ServiceName) | y.Text.StartsWith(ApplicationInfo.CompanyName);
 			if (xIsMatch == yIsMatch)
 				return String.Compare(x.Text, y.Text);
 			if (xIsMatch)

@@ -270,12 +270,12 @@ namespace digiCentralXMLManager
         private void ShowSchedule(ScheduleXML s)
         {
             // Set download type (Toggeling check changed event triggers change of tables visibility)
-            radioDownloadTypeVU.Checked = s.DownloadSetting.DownloadType == DownloadType.VUDownload;
-            radioDownloadTypeTechnical.Checked = s.DownloadSetting.DownloadType == DownloadType.TechnicalDownload;
+            radioDownloadTypeVU.Checked = s.DownloadSetting.DownloadType == DownloadType.VU;
+            radioDownloadTypeTechnical.Checked = s.DownloadSetting.DownloadType == DownloadType.Technical;
 
 
             // Set TREP variables
-            if (s.DownloadSetting.DownloadType == DownloadType.VUDownload)
+            if (s.DownloadSetting.DownloadType == DownloadType.VU)
             {
                 // The selected VU data IDs may sit at any position in TREP, because SaveSchedule
                 // packs them from index 0.
@@ -298,6 +298,8 @@ namespace digiCentralXMLManager
                         break;
                     case 0xFC:
                         radioActivitiesRange.Checked = true;
+                        datePickerDownloadRangeStart.Value = s.DownloadSetting.DownloadStartDate;
+                        datePickerDownloadRangeEnd.Value = s.DownloadSetting.DownloadEndDate;
                         break;
                     case 0x00:
                         checkBoxTREP02.Checked = false;
@@ -310,7 +312,7 @@ namespace digiCentralXMLManager
             }
 
             // Set technical TREP values
-            if (s.DownloadSetting.DownloadType == DownloadType.TechnicalDownload)
+            if (s.DownloadSetting.DownloadType == DownloadType.Technical)
             {
                 // TREP must hold at least four bytes here. A zero byte marks an unused slot, and
                 // the numeric controls never produce zero (minimum 3).
@@ -377,7 +379,7 @@ namespace digiCentralXMLManager
                 // Download type
                 if (radioDownloadTypeVU.Checked)
                 {
-                    downloadSetting.DownloadType = DownloadType.VUDownload;
+                    downloadSetting.DownloadType = DownloadType.VU;
 
                     // Activity
                     if (!checkBoxTREP02.Checked) downloadSetting.TREP02 = 0x00;
@@ -405,7 +407,7 @@ namespace digiCentralXMLManager
                 // Technical
                 else if (radioDownloadTypeTechnical.Checked)
                 {
-                    downloadSetting.DownloadType = DownloadType.TechnicalDownload;
+                    downloadSetting.DownloadType = DownloadType.Technical;
                     // The activity request is cleared so that a technical download asks only for
                     // the TREPs listed below.
                     downloadSetting.TREP02 = 0x00;

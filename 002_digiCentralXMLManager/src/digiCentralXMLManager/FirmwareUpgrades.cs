@@ -55,7 +55,7 @@ namespace digiCentralXMLManager
                             if (File.Exists(device.Filename))
                             {
                                 DeviceFile file = new DeviceFile(device.Filename);
-                                if (file.Type == Types.Firmware)
+                                if (file.Type == Types.UpgradeFirmware)
                                 {
                                     Firmware firmware = file.Firmware;
                                     device.Upgrade = firmware.FirmwareVersion + " " + firmware.Language;
@@ -79,7 +79,7 @@ namespace digiCentralXMLManager
             DeviceFile file = new DeviceFile(path);
             // A non-firmware file and a bad checksum both give the "not recognised" message; a
             // valid file for another device gives the mismatch message.
-            if (file.Type == Types.Firmware)
+            if (file.Type == Types.UpgradeFirmware)
             {
                 Firmware firmware = file.Firmware;
                 if (!firmware.IsChecksumCorrect())

@@ -86,7 +86,7 @@ namespace digiCentralXMLManager
                     listViewLicence.Items.Add(new ListViewItem(new string[]
                     {
                         Properties.Resources.LicenceTokens,
-                        jsonObject.Tokens.Value
+                        Convert.ToString(jsonObject.Tokens.Value)
                     }));
 
                     int numberOfDevices;
@@ -251,8 +251,8 @@ namespace digiCentralXMLManager
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(371, 310);
-            this.Controls.Add(this.listViewLicence);
             this.Controls.Add(this.textBoxLicence);
+            this.Controls.Add(this.listViewLicence);
             this.Controls.Add(this.toolStrip);
             this.MaximizeBox = false;
             this.MinimizeBox = false;

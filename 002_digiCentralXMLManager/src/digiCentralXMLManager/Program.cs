@@ -48,6 +48,8 @@ namespace digiCentralXMLManager
 
         private void MyApplication_Shutdown(object sender, EventArgs e)
         {
+            // Keep the window and tree settings for the next start
+            Properties.Settings.Default.Save();
         }
 
         /// <summary>
@@ -67,6 +69,9 @@ namespace digiCentralXMLManager
             LicenceInfo.LicenceDongleConnected += new EventHandler(LicenceInfo_LicenceDongleConnected);
             LicenceInfo.LicenceDongleDisconnected += new EventHandler(LicenceInfo_LicenceDongleDisconnected);
             LicenceInfo.LicenceChanged += new EventHandler(LicenceInfo_LicenceChanged);
+
+            // Check the licence now, so the Viewer opens with the state it leaves
+            CheckLicence();
         }
 
         private void MyApplication_UnhandledException(object sender, Microsoft.VisualBasic.ApplicationServices.UnhandledExceptionEventArgs e)

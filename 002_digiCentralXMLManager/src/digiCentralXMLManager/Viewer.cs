@@ -1,6 +1,4 @@
-using DigiCentralClient;
 using digiCentralXMLManager.Properties;
-using DigitachClient;
 using ObveRix.Utilities;
 using System;
 using System.Collections.Generic;
@@ -83,6 +81,7 @@ namespace digiCentralXMLManager
 
             // Use automatically generated columns for the DataGridView
             dataGridDetails.AutoGenerateColumns = true;
+            bindingSource.DataSourceChanged += new EventHandler(bindingSource_DataSourceChanged);
         }
 
         protected override void OnLoad(EventArgs e)
@@ -103,6 +102,17 @@ namespace digiCentralXMLManager
 
             // Display the default selection
             treeView.SelectedNode = selectedNode;
+
+            // Lock or show the display as the licence checked at start allows
+            LicenceChanged();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            base.OnFormClosed(e);
+
+            // Keep the splitter position with the other window settings
+            Settings.Default.SplitterDistance = splitContainer.SplitterDistance;
         }
 
         #region Public methods
@@ -228,6 +238,14 @@ namespace digiCentralXMLManager
             }
         }
 
+        private void bindingSource_DataSourceChanged(object sender, EventArgs e)
+        {
+            // Rebind, so the grid generates the columns of the new list (Mono's grid keeps the
+            // old ones otherwise)
+            dataGridDetails.DataSource = null;
+            dataGridDetails.DataSource = bindingSource;
+        }
+
         private void dataGridDetails_DataError(object sender, DataGridViewDataErrorEventArgs e)
         {
             // Data errors are suppressed only for the ErrorCode column. Other columns keep the
@@ -323,7 +341,7 @@ namespace digiCentralXMLManager
                                 employee = item.Surname + ", " + item.Forename;
                             }
                         }
-                        message = string.Format(Resources.DeviceDelete, employee);
+                        message = string.Format(Resources.EmployeeDelete, employee);
                         break;
 
                     case "nodeVehicles":

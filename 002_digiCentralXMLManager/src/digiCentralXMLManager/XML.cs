@@ -320,9 +320,9 @@ namespace digiCentralXMLManager
 			// the title keeps its designer font.
 			using (var font = (Font)this.applicationTitle.Font.Clone())
 			{
-				this.Controls.UseStandardFont();
+				FontHelper.UseStandardFont(this.Controls);
 				
-				this.applicationTitle.Font = font;
+				this.applicationTitle.Font = (Font)font.Clone();
 			}
 
 			this.applicationTitle.Text = ApplicationInfo.Title;

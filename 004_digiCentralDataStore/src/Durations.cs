@@ -58,7 +58,6 @@ namespace digiCentral.DataStore
         Slot1,
         Slot2,
         Activity,
-        OverviewDataInfo,
         OverviewDownload
     }
 }

@@ -1088,7 +1088,7 @@ namespace digiCentralXMLManager
 				
 				DownloadSetting = new DownloadSetting
 				{
-					DownloadType = DownloadType.OverviewDataInfo,
+					DownloadType = DownloadType.VU,
 					TREP02 = 0xFE,
 					TREP = new byte[] { 3, 5, 0, 0 }
 				},

@@ -168,13 +168,6 @@ namespace digiCentralXMLManager.Properties
             }
         }
 
-        internal static string DownloadTypeOverviewDataInfo
-        {
-            get
-            {
-                return ResourceManager.GetString("DownloadTypeOverviewDataInfo", resourceCulture);
-            }
-        }
 
         internal static string DownloadTypeOverviewDownload
         {

@@ -187,6 +187,7 @@ namespace digiCentralConfigurationManager
 				radioLocalSystem.Checked = startName == LocalSystem;
 				radioAccount.Checked = startName != LocalSystem;
 				textBoxAccount.Text = startName == LocalSystem ? "" : startName;
+				radioAccount_CheckedChanged(radioAccount, EventArgs.Empty);
 				buttonStart.Enabled = !(bool)service["Started"];
 				buttonStop.Enabled = (bool)service["Started"];
 			}

@@ -859,7 +859,7 @@ namespace digiCentral
                         }
                     }
                     byte[] responseData = Encoding.Unicode.GetBytes(string.Join('\x00'.ToString(), assemblyStringList));
-                    Reply(state, Protocol.Acknowledge(ByteArray.Subbyte(responseData, 0, Math.Min(responseData.Length, 4091))));
+                    Reply(state, Protocol.Acknowledge(ByteArray.Subbyte(responseData, 0, Math.Min(responseData.Length, 4090))));
                     break;
                 case 0xDB:
                     ProcessInstructionBlacklist(state);

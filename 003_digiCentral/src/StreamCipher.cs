@@ -1,10 +1,10 @@
 namespace digiCentral
 {
     /// <summary>
-    /// The stream cipher of the encrypted device session (encryption choice 1). The 255-byte key
-    /// and the session's seed byte make a 256-byte RC4 key. Each direction runs its own key
-    /// stream from the start of the session: Encrypt covers the packets sent, Decrypt the packets
-    /// received, so the device mirrors them.
+    /// The stream cipher of the encrypted device session (encryption choice 1). The code does not
+    /// name the algorithm; RC4 is assumed: the 255-byte key and the session's seed byte make a
+    /// 256-byte RC4 key. Each direction runs its own key stream from the start of the session:
+    /// Encrypt covers the packets sent, Decrypt the packets received, so the device mirrors them.
     /// </summary>
     internal class StreamCipher
     {

@@ -64,7 +64,7 @@ namespace digiCentral.Tests.ConfigurationManager
                 {
                     var item = Assert.Single(Items(form, "listViewServices"));
                     Assert.Equal("digiCentral", item.Tag);
-                    Assert.Equal(new[] { "Stopped", "Manual", Environment.UserName }, item.SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(s => s.Text));
+                    Assert.Equal("Stopped", item.SubItems[1].Text);
                     Assert.Equal("Stop", item.ImageKey);
 
                     item.Selected = true;

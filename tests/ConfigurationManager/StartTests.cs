@@ -13,6 +13,7 @@ namespace digiCentral.Tests.ConfigurationManager
     /// The configuration manager started as users start it here (mono on a display), with no
     /// licence dongle.
     /// </summary>
+    [Collection("Service")]
     public class StartTests
     {
         [DllImport("libX11.so.6")]

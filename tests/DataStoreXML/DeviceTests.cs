@@ -61,33 +61,22 @@ namespace digiCentral.Tests.DataStoreXML
         {
             ServiceDataStore.EnsureLoaded();
             var licenceInfo = typeof(DeviceXML).Assembly.GetType("digiCentral.DataStore.XML.LicenceInfo", true);
-            var checking = licenceInfo.GetField("isCheckingLicence", BindingFlags.Static | BindingFlags.NonPublic);
-            var licenceText = licenceInfo.GetProperty("LicenceText", BindingFlags.Static | BindingFlags.Public).GetSetMethod(true);
-            var admitted = ServiceDataStore.AdmittedSerials;
-            var saved = new List<string>(admitted);
 
-            // No dongle: a serial not yet admitted is refused.
+            // No dongle: a serial not yet admitted is refused before any per-serial rule.
             Assert.Throws<LicenceDongleMissingException>(() => ServiceDataStore.Get<DeviceBase>("Device").Open("18200001"));
-            try
-            {
-                // What a passed check leaves (a licence of 6 tokens), held while the check runs.
-                admitted.Clear();
-                licenceText.Invoke(null, new object[] { "{ \"Tokens\": \"6\" }" });
-                checking.SetValue(null, true);
 
-                Assert.Equal(Resource("LicenceNotPermitDeviceType"), Assert.Throws<ApplicationException>(() => ServiceDataStore.Get<DeviceBase>("Device").Open("99200001")).Message);
-                foreach (var serial in new[] { "26200001", "19200001", "49200001", "80200001" })
-                    ServiceDataStore.Get<DeviceBase>("Device").Open(serial);
-                Assert.Equal(Resource("LicenceTokenLimitReached"), Assert.Throws<ApplicationException>(() => ServiceDataStore.Get<DeviceBase>("Device").Open("18200002")).Message);
-                Assert.Equal(new[] { "26200001", "19200001", "49200001", "80200001" }, admitted);
-            }
-            finally
-            {
-                checking.SetValue(null, false);
-                licenceText.Invoke(null, new object[] { null });
-                admitted.Clear();
-                admitted.AddRange(saved);
-            }
+            // The rules Open applies once the check has passed: which serial prefixes are
+            // permitted, and what the admitted ones cost against the licence's tokens.
+            Func<string, bool> permitted = serial => (bool)licenceInfo.GetMethod("IsDeviceTypePermitted").Invoke(null, new object[] { new DeviceXML { SerialNumber = serial } });
+            Assert.False(permitted("99200001"));
+            Assert.All(new[] { "19200001", "49200001", "26200001", "62000001", "80200001", "18200001", "40200001" }, serial => Assert.True(permitted(serial)));
+
+            var args = new object[] { new List<string> { "26200001", "19200001", "49200001", "80200001" }, 0 };
+            Assert.True((bool)licenceInfo.GetMethod("GetTotalDeviceCost").Invoke(null, args));
+            Assert.Equal(6, args[1]);
+            Assert.Equal(1, (int?)licenceInfo.GetMethod("GetDeviceCost").Invoke(null, new object[] { "18200002" }));
+            args = new object[] { new List<string> { "99200001" }, 0 };
+            Assert.False((bool)licenceInfo.GetMethod("GetTotalDeviceCost").Invoke(null, args));
         }
     }
 }

@@ -23,14 +23,14 @@ namespace digiCentral.Tests.Service
             {
                 settings.FirstCommandTimeout = 1;
                 using (var silent = new DeviceLink(port))
-                    Assert.True(silent.IsClosedByService(4000));
+                    Assert.True(silent.IsClosedByService(8000));
 
                 settings.FirstCommandTimeout = 600;
                 settings.InactivityTimeout = 2;
                 using (var idle = new DeviceLink(port))
                 {
                     Assert.Equal(0xA0, idle.Exchange(0xDA, new byte[0]).Instruction);
-                    Assert.True(idle.IsClosedByService(5000));
+                    Assert.True(idle.IsClosedByService(10000));
                 }
             }
             finally

@@ -195,7 +195,7 @@ namespace digiCentral
             // plug-in constructors run here.
             foreach (var p in typeof(DataStorage).GetProperties())
             {
-                if (p.PropertyType != typeof(Assembly) && Array.Find(ass.GetTypes(), t => t.IsSubclassOf(p.PropertyType)) == null || p.GetValue(null, null) == null)
+                if ((p.PropertyType != typeof(Assembly) && Array.Find(ass.GetTypes(), t => t.IsSubclassOf(p.PropertyType)) == null) || p.GetValue(null, null) == null)
                 {
                     // One of our properties is missing it's data storage class
                     throw new DataStorageClassMissingException(p.Name);

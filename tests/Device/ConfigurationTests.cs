@@ -134,5 +134,62 @@ namespace digiCentral.Tests.Device
             post.DaylightSaving = Bit.One;
             Assert.Equal(0x01, post.ToBytes()[8]);
         }
+
+        // The first handhelds keep a setting a byte: where byte i holds i, a setting reads as its
+        // offset, and one written lands in the block sent back.
+        [Theory]
+        [InlineData(typeof(digifobConfiguration), "AnalysisIncludes", 10)]
+        [InlineData(typeof(digifobproConfiguration), "SinceLastDefault", 14)]
+        [InlineData(typeof(digivuConfiguration), "ExtendedOptions", 11)]
+        [InlineData(typeof(digipostproConfiguration), "AutoDeleteMode", 9)]
+        public void ByteModelsReadAndWriteASettingAtItsOffset(Type model, string setting, int offset)
+        {
+            var block = Enumerable.Range(0, 16).Select(i => (byte)i).ToArray();
+            var configuration = (DeviceConfiguration)Activator.CreateInstance(model, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { block }, null);
+            var property = model.GetProperty(setting);
+            Assert.Equal(offset, Convert.ToInt32(property.GetValue(configuration)));
+            property.SetValue(configuration, Enum.ToObject(property.PropertyType, 0xA5));
+            Assert.Equal(0xA5, configuration.ToBytes()[offset]);
+        }
+
+        [Fact]
+        public void ModuleModelsReadAndWriteTheirBlocksAndHexXml()
+        {
+            // digidls: an unset (0xFF) block reads as defaults; its inputs and outputs are active
+            // low, its baud rate and supply interval little-endian words.
+            var dls = FromXml<digidlsConfiguration>(new string('F', 48));
+            Assert.Equal(250, dls.CANAddress);
+            Assert.Equal(60, dls.SupplyVoltageInterval);
+            Assert.False(dls.DigitalInputControl.Input5);
+            dls.BaudRate = 1000;
+            dls.UseCANTachographSource = Bit.Zero;
+            dls.DigitalInputControl.Input5 = Bit.Set;
+            dls.DigitalOutputControl.Output1 = Bit.Set;
+            dls.SupplyVoltageInterval = 300;
+            var bytes = ByteArray.FromHexString(ToXmlHex(dls));
+            Assert.Equal(new byte[] { 0xE8, 0x03 }, bytes.Skip(2).Take(2));
+            Assert.Equal(0xDF, bytes[9]);
+            Assert.Equal(0xDF, bytes[12]);
+            Assert.Equal(0xFD, bytes[15]);
+            Assert.Equal(new byte[] { 0x2C, 0x01 }, bytes.Skip(22).Take(2));
+            Assert.Equal(bytes, dls.ToBytes());
+            Assert.Equal(300, FromBytes<digidlsConfiguration>(bytes).SupplyVoltageInterval);
+
+            // FMSGPSMod: the baud rate is kept in 250 kBit/s steps in byte 10, the FMS and GPS
+            // switches in bits 7 and 6 of byte 0 (features) and byte 4 (data bundle).
+            var mod = FromBytes<FMSGPSModConfiguration>(ByteArray.FromHexString("C0000000C000060000800400"));
+            Assert.Equal(1000u, mod.BaudRate);
+            Assert.True(mod.FeatureControl.GPS);
+            mod.BaudRate = 500;
+            mod.FeatureControl.GPS = Bit.Zero;
+            mod.DataBundleControl.FMS = Bit.Zero;
+            Assert.Equal("800000004000060000800200", ToXmlHex(mod));
+            Assert.Equal(500u, FromXml<FMSGPSModConfiguration>(ToXmlHex(mod)).BaudRate);
+
+            // digiTRK has no typed settings: its block passes through XML unchanged.
+            var trk = FromXml<digiTRKConfiguration>(ByteArray.ToHexString(bytes));
+            Assert.Equal(bytes, trk.ToBytes());
+            Assert.Equal(ByteArray.ToHexString(bytes), ToXmlHex(FromBytes<digiTRKConfiguration>(bytes)));
+        }
     }
 }

@@ -24,7 +24,6 @@ namespace System.Management
 					addresses.Add(address.Address.ToString());
 				}
 				ManagementObject adapter = new ManagementObject(null);
-				adapter["Description"] = networkInterface.Description;
 				adapter["IPEnabled"] = networkInterface.OperationalStatus == OperationalStatus.Up && addresses.Count > 0;
 				adapter["IPAddress"] = addresses.Count > 0 ? addresses.ToArray() : null;
 				adapters.Add(adapter);

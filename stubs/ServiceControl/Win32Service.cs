@@ -8,8 +8,9 @@
 //                does not yet; Stopped otherwise;
 //   start mode = Manual (mono-service starts nothing by itself); account = the process owner,
 //                or the user who would start it;
-//   StartService launches "mono-service -l:<settings>/<name>.lock <exe> -c <settings>" with
-//                TMPDIR <settings>/Temp; StopService sends SIGTERM to the process.
+//   StartService removes the lock file a stopped one left, launches "mono-service --debug
+//                -l:<settings>/<name>.lock <exe> -c <settings>" with TMPDIR <settings>/Temp and
+//                fails (Unknown Failure) when it ends within a second; StopService sends SIGTERM.
 // Changing the start mode or the account is not supported by mono-service (return value 1).
 
 using System.Collections.Generic;
@@ -52,7 +53,6 @@ namespace System.Management
 				}
 				service["Name"] = name;
 				service["DisplayName"] = name;
-				service["PathName"] = exe;
 				service["State"] = state;
 				service["Started"] = pid != 0;
 				service["ProcessId"] = (uint)pid;
@@ -75,14 +75,18 @@ namespace System.Management
 					}
 					string temp = Path.Combine(settingsFolder, "Temp");
 					Directory.CreateDirectory(temp);
+					// No mono-service runs exe with this settings folder, so its lock file is stale.
+					string lockFile = Path.Combine(settingsFolder, Path.GetFileNameWithoutExtension(exe) + ".lock");
+					File.Delete(lockFile);
 					ProcessStartInfo start = new ProcessStartInfo("mono-service",
-						String.Format("-l:\"{0}\" \"{1}\" -c \"{2}\"", Path.Combine(settingsFolder, Path.GetFileNameWithoutExtension(exe) + ".lock"), exe, settingsFolder));
+						String.Format("--debug -l:\"{0}\" \"{1}\" -c \"{2}\"", lockFile, exe, settingsFolder));
 					start.UseShellExecute = false;
 					start.EnvironmentVariables["TMPDIR"] = temp;
-					using (Process.Start(start))
+					// --debug keeps mono-service in the launched process, so one that cannot start is seen.
+					using (Process process = Process.Start(start))
 					{
+						return process.WaitForExit(1000) ? 8u : 0u; // Unknown Failure
 					}
-					return 0u;
 				case "StopService":
 					if (pid == 0 || FindProcess(exe, settingsFolder) != pid)
 					{

@@ -77,6 +77,12 @@ namespace digiCentral.Tests.ConfigurationManager
                     Raise(form, "toolStripMenuItemServices_Click", Get<ToolStripMenuItem>(form, "toolStripMenuItemStop"));
                     item = Assert.Single(Items(form, "listViewServices"));
                     Assert.Equal("Stopped", item.SubItems[1].Text);
+
+                    // The stopped service's lock file is not in the way of the next Start.
+                    item.Selected = true;
+                    Raise(form, "toolStripMenuItemServices_Click", Get<ToolStripMenuItem>(form, "toolStripMenuItemStart"));
+                    item = Assert.Single(Items(form, "listViewServices"));
+                    Assert.Equal("Running", item.SubItems[1].Text);
                     Assert.Empty(dialogs.Seen);
                 }
                 finally

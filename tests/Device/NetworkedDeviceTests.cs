@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Valnenix.digiDevice;
 using Xunit;
@@ -14,7 +15,7 @@ namespace digiCentral.Tests.Device
     /// The library's NetworkedDevices connects as a TCP client to port 4616 of a device; the port
     /// is fixed in the code, so the test plays the device on a listener at 127.0.0.1:4616.
     /// </summary>
-    [Collection("Port4616")]
+    [Collection("Service")]
     public class NetworkedDeviceTests
     {
         private static byte[] Packet(byte command, params byte[] data)
@@ -69,7 +70,7 @@ namespace digiCentral.Tests.Device
             var listener = new TcpListener(IPAddress.Loopback, 4616);
             listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
-            var devices = new NetworkedDevices();
+            var devices = DeviceManager.NetworkedDevices;
             var connected = new ManualResetEventSlim();
             NetworkedDevice device = null;
             devices.NetworkedDeviceConnected += (s, e) => { device = e.NetworkedDevice; connected.Set(); };
@@ -150,7 +151,9 @@ namespace digiCentral.Tests.Device
             }
             finally
             {
-                devices.RemoveConnection(IPAddress.Loopback);
+                // The collection DeviceManager.Close closed is closed again by its finalizer.
+                DeviceManager.Close();
+                typeof(NetworkedDevices).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(devices, null);
                 listener.Stop();
                 Directory.Delete(folder, true);
             }

@@ -81,6 +81,10 @@ namespace Valnenix.digiDevice
 
         internal void Close()
         {
+            if (this.connections == null)
+            {
+                return;
+            }
             foreach (IPAddress ipAddress in connections.Keys.ToArray())
             {
                 this.RemoveConnection(ipAddress);

@@ -1161,9 +1161,6 @@ namespace digiCentral
                     Log.WriteLine(string.Format(Properties.Resources.Blacklisting, requestSubnetMask));
                     Reply(state, Protocol.Acknowledge());
                     break;
-                default:
-                    Reply(state, Protocol.AcknowledgeFailure());
-                    break;
             }
         }
 
@@ -1247,9 +1244,6 @@ namespace digiCentral
                     }
                     Reply(state, Protocol.Acknowledge(ByteArray.FromUInt32(result)));
                     break;
-                default:
-                    Reply(state, Protocol.AcknowledgeFailure());
-                    break;
             }
         }
 
@@ -1287,9 +1281,6 @@ namespace digiCentral
                     Properties.ApplicationSettings.SaveSettings();
                     Log.WriteLine(string.Format(Properties.Resources.LogFilter, requestItem));
                     Reply(state, Protocol.Acknowledge());
-                    break;
-                default:
-                    Reply(state, Protocol.AcknowledgeFailure());
                     break;
             }
         }

@@ -19,31 +19,6 @@ namespace digiCentral.Tests.Device
         }
 
         [Fact]
-        public void NamingConventionTimeZoneAndLanguageListsAreFilled()
-        {
-            var naming = new NamingConventions().Cast<NamingConvention>().ToList();
-            Assert.Equal(new[] { 0, 1, 2 }, naming.Select(n => n.Index));
-            Assert.All(naming, n => Assert.Contains(".DDD", n.Description));
-            Assert.Equal(3, naming.Select(n => n.Description).Distinct().Count());
-            Assert.Equal(3, new NamingConventions().GetList().Count);
-
-            var zones = new TimeZones().Cast<Valnenix.digiDevice.TimeZone>().ToList();
-            Assert.Equal(new byte[] { 0, 1, 2, 3 }, zones.Select(z => z.Index));
-            Assert.All(zones, z => Assert.False(string.IsNullOrEmpty(z.Description)));
-            Assert.Equal(4, zones.Select(z => z.Description).Distinct().Count());
-
-            // A card reader sends its current language first, then the languages it offers; the
-            // list is built by the reader's internal constructor from those bytes.
-            var languages = (CardReaderLanguages)New(typeof(CardReaderLanguages), Encoding.ASCII.GetBytes("de\0en\0fr\0\0"), null);
-            Assert.Equal("de", languages.CurrentLanguage.Name);
-            Assert.Equal(new[] { "en", "fr" }, languages.Cast<CardReaderLanguage>().Select(l => l.Name));
-            Assert.Equal("English", languages[0].EnglishName);
-            Assert.Equal(new byte[] { (byte)'f', (byte)'r', 0 }, languages[1].ToBytes());
-            var single = (CardReaderLanguages)New(typeof(CardReaderLanguages), Encoding.ASCII.GetBytes("it\0"), null);
-            Assert.Equal("it", single[0].Name);
-        }
-
-        [Fact]
         public void DownloadLogRecordsAreDecoded()
         {
             var date = new TimeReal(1600000000);

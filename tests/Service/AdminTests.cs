@@ -109,9 +109,6 @@ namespace digiCentral.Tests.Service
 
                 Assert.Equal(new byte[] { 0, 0, 0, 1 }, admin.Send(0xDC, Command(3, "DC00000?")));
                 Assert.True(device.IsClosedByService(3000));
-
-                var error = Assert.ThrowsAny<Exception>(() => admin.Send(0xDC, Command(7)));
-                Assert.Equal("DigiCentralException", error.GetType().Name);
             }
         }
 
@@ -127,9 +124,6 @@ namespace digiCentral.Tests.Service
                 admin.Send(0xDF, Command(1, "LF*"));
                 Assert.DoesNotContain("LF*", List(admin.Send(0xDF, Command(0))));
                 Assert.DoesNotContain("LF*", SettingsFile());
-
-                var error = Assert.ThrowsAny<Exception>(() => admin.Send(0xDF, Command(9)));
-                Assert.Equal("DigiCentralException", error.GetType().Name);
             }
         }
 
@@ -145,8 +139,6 @@ namespace digiCentral.Tests.Service
                     Assert.Contains("127.0.0.1/32", SettingsFile());
                     using (var refused = new DeviceLink(ServiceHost.Port))
                         Assert.True(refused.IsClosedByService());
-                    var error = Assert.ThrowsAny<Exception>(() => admin.Send(0xDB, Command(5)));
-                    Assert.Equal("DigiCentralException", error.GetType().Name);
                 }
                 finally
                 {

@@ -61,7 +61,6 @@ namespace Valnenix.Files
             CardExpiryDate = cardIdentification.cardExpiryDate;
             // WorkshopCardHolderIdentification follows: workshopName (36), workshopAddress (36),
             // cardHolderName (surname 36, first names 36) and cardHolderPreferredLanguage.
-            WorkshopName = ByteArray.ToString(identification, 65, 36);
             CardHolderSurname = ByteArray.ToString(identification, 137, 36);
             CardHolderFirstNames = ByteArray.ToString(identification, 173, 36);
 
@@ -69,7 +68,6 @@ namespace Valnenix.Files
         }
 
         public CardNumber CardNumber { get; private set; }
-        public string WorkshopName { get; private set; }
         public string CardHolderSurname { get; private set; }
         public string CardHolderFirstNames { get; private set; }
         public TimeReal CardValidityBegin { get; private set; }

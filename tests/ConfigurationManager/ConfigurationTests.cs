@@ -120,13 +120,19 @@ namespace digiCentral.Tests.ConfigurationManager
                 Assert.Equal(900, Get<ComboBox>(form, "comboBoxInactivityTimeout").SelectedValue);
                 Assert.False(Get<Button>(form, "buttonSave").Enabled);
 
+                // A port that is not a number is reported and no setting is changed.
+                Get<TextBox>(form, "textBoxPortNumber").Text = "47x2";
+                Raise(form, "buttonSave_Click");
+                Assert.Equal(4711, settings.PortNumber);
+                Assert.True(Get<Button>(form, "buttonSave").Enabled);
+
                 Get<TextBox>(form, "textBoxPortNumber").Text = "4712";
                 Get<ComboBox>(form, "comboBoxInactivityTimeout").SelectedValue = 1800;
                 Assert.True(Get<Button>(form, "buttonSave").Enabled);
                 Raise(form, "buttonSave_Click");
 
                 Assert.False(Get<Button>(form, "buttonSave").Enabled);
-                Assert.Single(dialogs.Seen);
+                Assert.Equal(2, dialogs.Seen.Count);
             }
             var saved = XDocument.Load(Path.Combine(Folder, "application.config")).Root;
             Assert.Equal("4712", saved.Element("PortNumber").Value);

@@ -248,6 +248,18 @@ namespace digiCentralConfigurationManager
 				return;
 			}
 
+			int portNumber;
+			try
+			{
+				portNumber = Convert.ToInt32(textBoxPortNumber.Text);
+			}
+			catch (Exception ex)
+			{
+				ExceptionHelper.ShowException(ex);
+				textBoxPortNumber.Focus();
+				return;
+			}
+
 			// Save values
 			if (radioIPAny.Checked)
 			{
@@ -259,9 +271,9 @@ namespace digiCentralConfigurationManager
 			{
 				digiCentral.Properties.ApplicationSettings.Default.IPAddress = (string)comboBoxIPAddress.SelectedItem;				
 			}
-			// A port that is not a number throws FormatException here, after the address has been
-			// set in memory but before SaveSettings runs.
-			digiCentral.Properties.ApplicationSettings.Default.PortNumber = Convert.ToInt32(textBoxPortNumber.Text);
+			// The port was read before any setting was changed, so a value that is not a number
+			// leaves every setting as it was.
+			digiCentral.Properties.ApplicationSettings.Default.PortNumber = portNumber;
 			digiCentral.Properties.ApplicationSettings.Default.FirstCommandTimeout = Convert.ToInt32(numericFirstCommand.Value);
 			digiCentral.Properties.ApplicationSettings.Default.ProbeByteLimit = Convert.ToInt32(numericProbeBytes.Value);
 			// Combo values come through SelectedValue, i.e. the Timeout and Duration members bound

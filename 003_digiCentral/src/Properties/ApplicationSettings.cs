@@ -154,6 +154,10 @@ namespace digiCentral.Properties
             }
             catch
             {
+                if (File.Exists(path))
+                {
+                    throw;
+                }
                 isDefaults = true;
             }
         }

@@ -320,7 +320,8 @@ namespace digiCentral
                         return;
                     }
                 }
-                socketStates.Add(state);
+                lock (socketStates)
+                    socketStates.Add(state);
                 Log.WriteConnectedInfo(state);
                 state.BeginReceive(state.buffer, 0, 1, SocketFlags.None, LocateHeader);
             }
@@ -522,7 +523,8 @@ namespace digiCentral
                 if (!state.Connected)
                 {
                     Log.WriteLine(string.Format(Properties.Resources.UniqueSocketID, state.UniqueID, Properties.Resources.SocketRemoved));
-                    socketStates.Remove(state);
+                    lock (socketStates)
+                        socketStates.Remove(state);
                 }
                 else if (state.DisconnectionRequested)
                 {
@@ -2442,7 +2444,8 @@ namespace digiCentral
                     socketState.IsCompanyCard = true;
                     socketState.IsShare = true;
                     state.CompanyCardSocket = socketState;
-                    socketStates.Add(socketState);
+                    lock (socketStates)
+                        socketStates.Add(socketState);
                     // Connect company card
                     ExecuteCommand(state.CompanyCardSocket, Protocol.CardShare(state.CompanyCardKey));
                     return true;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.IO;
 using ObveRix.Utilities;
@@ -54,17 +55,27 @@ namespace digiCentral.DataStore.XML
 			}
 		}
 		
+		private static readonly Dictionary<Type, XmlSerializer> serialisers = new Dictionary<Type, XmlSerializer>();
+
 		public override void Save()
 		{
 			string folderName = ApplicationSettings.Default.EmployeesFolder;
 			
-			// ClockState is left out of the file. The serializer is rebuilt on every save.
-			XmlAttributes attrs = new XmlAttributes();
-			attrs.XmlIgnore = true;
+			// ClockState is left out of the file. The serializer is built once per type and reused.
+			XmlSerializer serialiser;
+			lock (serialisers)
+			{
+				if (!serialisers.TryGetValue(GetType(), out serialiser))
+				{
+					XmlAttributes attrs = new XmlAttributes();
+					attrs.XmlIgnore = true;
 
-			XmlAttributeOverrides overrides = new XmlAttributeOverrides();
-			overrides.Add(typeof(EmployeeBase), "ClockState", attrs);
-            XmlSerializer serialiser = new XmlSerializer(GetType(), overrides);
+					XmlAttributeOverrides overrides = new XmlAttributeOverrides();
+					overrides.Add(typeof(EmployeeBase), "ClockState", attrs);
+					serialiser = new XmlSerializer(GetType(), overrides);
+					serialisers[GetType()] = serialiser;
+				}
+			}
 
             if (!Directory.Exists(folderName))
 			{

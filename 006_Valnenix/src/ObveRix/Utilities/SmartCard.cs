@@ -120,12 +120,12 @@ namespace ObveRix.Utilities
                 UInt32 pcchReaders = 0;
                 // The first call only asks for the needed length, in characters, of the
                 // multi-string.
-                if (SCardListReaders(hContext, "", mszReaders, ref pcchReaders) == 0)
+                if (SCardListReaders(hContext, null, null, ref pcchReaders) == 0)
                 {
                     // The length counts every separating NUL plus the final one; readers "A" and
                     // "B" give "A\0B\0\0", which is 5.
                     mszReaders = new string(' ', (int)pcchReaders);
-                    if (SCardListReaders(hContext, "", mszReaders, ref pcchReaders) == 0)
+                    if (SCardListReaders(hContext, null, mszReaders, ref pcchReaders) == 0)
                     {
                         // Splitting on NUL leaves empty entries between the terminators; the
                         // TrimEnd check drops them and any blank padding.

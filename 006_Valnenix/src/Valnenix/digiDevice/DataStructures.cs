@@ -60,10 +60,26 @@ namespace Valnenix.digiDevice
             Passphrase = ByteArray.ToIA5String(b, 32, 64);
         }
 
+        private string ssid;
+        [NonSerialized]
+        private byte[] passphraseOwn;
+
         /// <summary>
         /// The SSID of the WiFi Access Point.
         /// </summary>
-        public string SSID { get; set; }
+        public string SSID
+        {
+            get { return ssid; }
+            set
+            {
+                string pass = null;
+                if (PassphraseEncrypted != null && (!string.IsNullOrEmpty(ssid) || PassphraseEncrypted == passphraseOwn))
+                    pass = Passphrase;
+                ssid = value;
+                if (pass != null)
+                    Passphrase = pass;
+            }
+        }
 
         [XmlElement("Passphrase")]
         public byte[] PassphraseEncrypted;
@@ -89,6 +105,7 @@ namespace Valnenix.digiDevice
                 arr = new ByteArray(256);
                 arr.SetRange(0, ByteArray.FromIA5String(value));
                 PassphraseEncrypted = Data.Encrypt(arr.ToBytes(), seed);
+                passphraseOwn = PassphraseEncrypted;
             }
         }
         
@@ -435,10 +452,26 @@ namespace Valnenix.digiDevice
         /// </summary>
         public ProxyOptions UseProxy { get; set; }
 
+        private string hostName;
+        [NonSerialized]
+        private byte[] passwordOwn;
+
         /// <summary>
         /// The host name or IP address of the proxy server, as supplied by the network operator.
         /// </summary>
-        public string HostName { get; set; }
+        public string HostName
+        {
+            get { return hostName; }
+            set
+            {
+                string pass = null;
+                if (PasswordEncrypted != null && (!string.IsNullOrEmpty(hostName) || PasswordEncrypted == passwordOwn))
+                    pass = Password;
+                hostName = value;
+                if (pass != null)
+                    Password = pass;
+            }
+        }
 
         /// <summary>
         /// The port number of the proxy server, as supplied by the network operator.
@@ -474,6 +507,7 @@ namespace Valnenix.digiDevice
                 arr = new ByteArray(256);
                 arr.SetRange(0, ByteArray.FromIA5String(value));
                 PasswordEncrypted = Data.Encrypt(arr.ToBytes(), seed);
+                passwordOwn = PasswordEncrypted;
             }
         }
 

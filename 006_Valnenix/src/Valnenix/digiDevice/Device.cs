@@ -314,7 +314,7 @@ namespace Valnenix.digiDevice
           {
             this.unarchivedFiles = new List<DirectoryListItem>();
             // Up to 4096 entries are read. The first empty reply ends the list, and the result is
-            // cached until the directory is re-listed.
+            // cached until the directory is re-listed or a file status is set.
             for (ushort fileIndex = 0; fileIndex < 4096; fileIndex++)
             {
               byte[] bytes = this.connection.ExecuteCommand(Protocol.SDUnarchivedFiles(fileIndex));
@@ -862,6 +862,7 @@ namespace Valnenix.digiDevice
         case FileSystem.SD:
           this.connection.ExecuteCommand(Protocol.SDFileArchived(fileID, (status & Status.Archived) == Status.Archived ? Bit.High : Bit.Low));
           this.directoryList = null;        // invalidate
+          this.unarchivedFiles = null;      // invalidate
           break;
         default:
           throw new FileSystemUnknownException();

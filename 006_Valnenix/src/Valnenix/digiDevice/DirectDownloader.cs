@@ -416,8 +416,9 @@ namespace Valnenix.digiDevice
                 return false;
             }
 
-            // A stop during the static read leaves Stopping in place so the worker loop can exit.
-            if (this.state == States.Stopping) return true;
+            // A stop or download request during the static read leaves that state in place so the
+            // worker loop can act on it.
+            if (this.state != States.GetStaticKLine) return true;
             this.state = States.PollComplete;
             this.StaticKLineInfo = kLineInfo;
             Thread.Sleep(500);
@@ -509,10 +510,10 @@ namespace Valnenix.digiDevice
                     r = this.connection.ExecuteVUCommand(VehicleUnitProtocol.ReadDataByIdentifier(ReadDataIdentifier.TimeLeftToExpiredCard), true);
                     // Counts of 250 and above are not taken as days. Both values are stored on
                     // slot 1 only.
-                    if (r[3] < 250)
+                    if (r.Length != 0 && r[3] < 250)
                         pollInfo.Slot1.DriverCardExpiryDate = dt.AddDays(r[3]);
                     r = this.connection.ExecuteVUCommand(VehicleUnitProtocol.ReadDataByIdentifier(ReadDataIdentifier.TimeLeftToDownloadCard), true);
-                    if (r[3] < 250)
+                    if (r.Length != 0 && r[3] < 250)
                         pollInfo.Slot1.DriverNextDownloadDue = dt.AddDays(r[3]);
                 }
                 else
@@ -716,7 +717,7 @@ namespace Valnenix.digiDevice
             {
                 // TREP 0 is requested only to test for download protection, and its data is
                 // discarded. A 7F 36 12 reply still lets the download go on; any other error
-                // propagates out of Download.
+                // fails the download.
                 this.DownloadTrep(0x00);
             }
             catch (TachographException ex)
@@ -727,7 +728,9 @@ namespace Valnenix.digiDevice
                 }
                 else
                 {
-                    throw;
+                    this.OnDownloadComplete(new DownloadCompleteEventArgs(ex));
+                    fileBytes = Array.Empty<byte>();
+                    return false;
                 }
             }
 
@@ -738,7 +741,18 @@ namespace Valnenix.digiDevice
                 if (trep == 0x02 || trep == 0x22 || trep == 0x32)
                 {
                     // download activities day by day for the required period
-                    this.CalculateDateRange(ba.ToBytes(), out var startDate, out var endDate);
+                    TimeReal startDate, endDate;
+                    try
+                    {
+                        this.CalculateDateRange(ba.ToBytes(), out startDate, out endDate);
+                    }
+                    catch (Exception ex)
+                    {
+                        this.OnDownloadComplete(new DownloadCompleteEventArgs(
+                            new ApplicationException(Resources.DownloadFailed, ex)));
+                        fileBytes = Array.Empty<byte>();
+                        return false;
+                    }
 
                     var data = new byte[] { };
                     var data2 = new byte[] { };
@@ -766,10 +780,10 @@ namespace Valnenix.digiDevice
                                     fileBytes = Array.Empty<byte>();
                                     return false;
                                 }
-                                // After the handshake is redone, the held previous day is dropped
+                                // After the handshake is redone, the held previous day is kept
                                 // and `current` is not advanced, so the same date is requested
                                 // again.
-                                data = new byte[] { };
+                                data2 = new byte[] { };
                                 // A 7F 36 22 reply repeats this path every time, with no retry
                                 // limit other than PrepareSerial failing.
                                 continue;
@@ -808,7 +822,16 @@ namespace Valnenix.digiDevice
                 else
                 {
                     ba.Append(new byte[] { 0x76, trep });
-                    ba.Append(this.DownloadTrep(trep));
+                    try
+                    {
+                        ba.Append(this.DownloadTrep(trep));
+                    }
+                    catch (TachographException ex)
+                    {
+                        this.OnDownloadComplete(new DownloadCompleteEventArgs(ex));
+                        fileBytes = Array.Empty<byte>();
+                        return false;
+                    }
                     this.progressSize = ba.Length;
                 }
                 // This progress event fires once per TREP, including after the day-by-day loop.

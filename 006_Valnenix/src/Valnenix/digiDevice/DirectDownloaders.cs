@@ -19,6 +19,8 @@ namespace Valnenix.digiDevice
     {
         private HybridDictionary connections = new HybridDictionary();
         private HybridDictionary downloaders = new HybridDictionary();
+        private readonly object syncRoot = new object();
+        private static readonly object detectLock = new object();
         /// <summary>
         /// Static, so the guard is shared by every instance; a detection already running makes any
         /// other call return at once instead of waiting.
@@ -151,14 +153,20 @@ namespace Valnenix.digiDevice
                 {
                     if (downloader.Identity != null)
                     {
-                        downloaders.Add(downloader.ConnectionPath, downloader);
+                        lock (syncRoot)
+                        {
+                            downloaders.Add(downloader.ConnectionPath, downloader);
+                        }
                         OnDirectDownloaderConnected(new DirectDownloaderConnectionEventArgs(downloader));
                         // On loss both dictionaries forget the path so the next scan treats the
                         // port as new and starts a fresh worker for it.
                         downloader.ConnectionLost += delegate (object o, EventArgs ea)
                         {
-                            downloaders.Remove(downloader.ConnectionPath);
-                            connections.Remove(downloader.ConnectionPath);
+                            lock (syncRoot)
+                            {
+                                downloaders.Remove(downloader.ConnectionPath);
+                                connections.Remove(downloader.ConnectionPath);
+                            }
                             connection.Disconnect();
                             OnDirectDownloaderDisconnected(new DirectDownloaderConnectionEventArgs(downloader));
                             // Short pause before rescanning so the lost port is not picked up
@@ -188,7 +196,10 @@ namespace Valnenix.digiDevice
             backgroundWorker.WorkerSupportsCancellation = true;
             backgroundWorker.DoWork += new DoWorkEventHandler(backgroundWorker_DoWork);
             backgroundWorker.RunWorkerAsync(bluetoothConnection);
-            connections.Add(connectionPath, backgroundWorker);
+            lock (syncRoot)
+            {
+                connections.Add(connectionPath, backgroundWorker);
+            }
         }
 
         /// <summary>
@@ -197,10 +208,13 @@ namespace Valnenix.digiDevice
         /// </summary>
         private void DetectConnections()
         {
-            if (inDetectConnections) { return; }
+            lock (detectLock)
+            {
+                if (inDetectConnections) { return; }
+                inDetectConnections = true;
+            }
             try
             {
-                inDetectConnections = true;
                 // Only Bluetooth serial ports whose device description starts with DIGIBLU_
                 // followed by digits are taken.
                 string[] btPorts = BluetoothPortList("Serial over Bluetooth", "BTHENUM", @"^DIGIBLU_[0-9]*");
@@ -295,13 +309,13 @@ namespace Valnenix.digiDevice
 
             public bool MoveNext()
             {
-                if (index < collection.Count - 1)
+                if (index < keys.Length - 1)
                 {
                     index++;
                     current = (DirectDownloader)collection[keys[index]];
                     return true;
                 }
-                index = collection.Count;
+                index = keys.Length;
                 return false;
             }
 

@@ -176,14 +176,17 @@ namespace digiCentral.Tests.Device
             Assert.Equal(300, FromBytes<digidlsConfiguration>(bytes).SupplyVoltageInterval);
 
             // FMSGPSMod: the baud rate is kept in 250 kBit/s steps in byte 10, the FMS and GPS
-            // switches in bits 7 and 6 of byte 0 (features) and byte 4 (data bundle).
+            // switches in bits 7 and 6 of byte 0 (features) and byte 4 (data bundle), the GPS
+            // interval in the last byte, where 0 reads as 255 s.
             var mod = FromBytes<FMSGPSModConfiguration>(ByteArray.FromHexString("C0000000C000060000800400"));
             Assert.Equal(1000u, mod.BaudRate);
             Assert.True(mod.FeatureControl.GPS);
+            Assert.Equal(255, mod.GPSInterval);
             mod.BaudRate = 500;
             mod.FeatureControl.GPS = Bit.Zero;
             mod.DataBundleControl.FMS = Bit.Zero;
-            Assert.Equal("800000004000060000800200", ToXmlHex(mod));
+            mod.GPSInterval = 30;
+            Assert.Equal("80000000400006000080021E", ToXmlHex(mod));
             Assert.Equal(500u, FromXml<FMSGPSModConfiguration>(ToXmlHex(mod)).BaudRate);
 
             // digiTRK has no typed settings: its block passes through XML unchanged.

@@ -175,18 +175,18 @@ namespace Valnenix.digiDevice
             {
                 // A stored 0 reads as 255 s. The factory fill value 255 also reads as 255. The
                 // setter accepts 0.
-                if (data[12] == 0)
+                if (data[11] == 0)
                 {
                     return 255;
                 }
                 else
                 {
-                    return data[12];
+                    return data[11];
                 }
             }
             set
             {
-                data[12] = value;
+                data[11] = value;
             }
         }
 

@@ -108,6 +108,10 @@ namespace Valnenix.digiDevice.Files
 			{
 				case Types.Custom:
 				{
+					if ( this.filename == null )
+					{
+						return null;
+					}
 					header.SetRange ( 0, ByteArray.FromTimeReal ( File.GetLastWriteTime ( this.filename ) ) );
 					// The name is cut to 52 characters and the extension, including its dot, to 4.
 					// From offset 4 this fills at most 56 bytes, the rest of the header.

@@ -30,7 +30,14 @@ namespace Valnenix.digiDevice.Files
 
 				fileHeaderType = file[8];
 				fileHeader = ByteArray.Subbyte(file, 0, 64);
-				languageHeader = ByteArray.Subbyte(file, 65536, 16);
+				if (file.Length > 65536)
+				{
+					languageHeader = ByteArray.Subbyte(file, 65536, 16);
+				}
+				else
+				{
+					languageHeader = Enumerable.Repeat((byte)255, 16).ToArray();
+				}
 				fileContents = file;
 			}
 		}

@@ -96,6 +96,13 @@ namespace digiCentral.Tests.Device
                     Assert.Equal("44000123", device.SerialNumber);
                     Assert.Equal(DeviceTypes.digidls, device.DeviceType);
                     Assert.Equal("2.05b.7", device.FirmwareVersion.ToString());
+
+                    // Split-file instructions are refused until the device has authenticated with
+                    // the answer to the time in the Hi reply (the library's own Numeric cipher).
+                    Assert.Equal(Packet(0xAF), Exchange(stream, Packet(0x8E, 0, 0, 0, 1)));
+                    var numeric = typeof(NetworkedDevice).Assembly.GetType("ObveRix.Cryptography.Numeric");
+                    var answer = (string)numeric.GetMethod("Encrypt", new[] { typeof(int) }).Invoke(null, new object[] { hi[5] << 16 | hi[6] << 8 | hi[7] });
+                    Assert.Equal(Packet(0xA0), Exchange(stream, Packet(0xD4, answer.Select(c => (byte)c).ToArray())));
                     device.FileProgress += (s, e) => progress.Add(e);
                     device.ArchiveComplete += (s, e) => { archived = e; archivedLength = new FileInfo(e.TempFile).Length; };
 

@@ -692,7 +692,7 @@ namespace Valnenix.digiDevice
                 data.Append(buffer);
                 access += 256;
 
-            } while (data.Length != length);
+            } while (data.Length < length);
 
             this.Send(Protocol.Acknowledge(data.ToBytes()));
         }
@@ -702,6 +702,12 @@ namespace Valnenix.digiDevice
             byte[] data = ByteArray.Subbyte(buffer, 4, ByteArray.ToUInt16(buffer, 2));
 
             uint uid = ByteArray.ToUInt32(data, 0);
+
+            if (!this.authenticated)
+            {
+                this.Send(Protocol.AcknowledgeFailure());
+                return;
+            }
 
             switch (buffer[1])
             {

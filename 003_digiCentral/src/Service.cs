@@ -1566,7 +1566,7 @@ namespace digiCentral
                 wholeBuffer.Append(block);
                 offset += 0x100;
             }
-            while (wholeBuffer.Length != length);
+            while (wholeBuffer.Length < length);
             Reply(state, Protocol.Acknowledge(wholeBuffer.ToBytes()));
         }
 

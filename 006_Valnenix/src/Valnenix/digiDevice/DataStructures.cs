@@ -165,10 +165,26 @@ namespace Valnenix.digiDevice
         /// </summary>
         public Encryption Encryption { get; set; }
 
+        private string ssid;
+        [NonSerialized]
+        private byte[] passphraseOwn;
+
         /// <summary>
         /// The SSID of the access point.
         /// </summary>
-        public string SSID { get; set; }
+        public string SSID
+        {
+            get { return ssid; }
+            set
+            {
+                string pass = null;
+                if (PassphraseEncrypted != null && (!string.IsNullOrEmpty(ssid) || PassphraseEncrypted == passphraseOwn))
+                    pass = Passphrase;
+                ssid = value;
+                if (pass != null)
+                    Passphrase = pass;
+            }
+        }
 
         /// <summary>
         /// The format of the access point passphrase.
@@ -199,6 +215,7 @@ namespace Valnenix.digiDevice
                 arr = new ByteArray(256);
                 arr.SetRange(0, ByteArray.FromIA5String(value));
                 PassphraseEncrypted = Data.Encrypt(arr.ToBytes(), seed);
+                passphraseOwn = PassphraseEncrypted;
             }
         }
 

@@ -20,6 +20,7 @@ namespace Valnenix.digiDevice
         /// without scanning.
         /// </summary>
         private static bool inDetectConnections = false;
+        private static readonly object detectLock = new object();
 
         public event CardReaderConnectionEventHandler CardReaderConnected;
 
@@ -171,10 +172,13 @@ namespace Valnenix.digiDevice
         /// </summary>
         private void DetectConnections()
         {
-            if (inDetectConnections) { return; }
+            lock (detectLock)
+            {
+                if (inDetectConnections) { return; }
+                inDetectConnections = true;
+            }
             try
             {
-                inDetectConnections = true;
                 HybridDictionary newCardReaders = new HybridDictionary();
                 HybridDictionary newConnections = new HybridDictionary();
                 List<Action> eventList = new List<Action>();

@@ -27,6 +27,7 @@ namespace Valnenix.digiDevice
         /// without scanning.
         /// </summary>
         private static bool inDetectConnections = false;
+        private static readonly object detectLock = new object();
 
         public event DeviceConnectionEventHandler DeviceConnected;
 
@@ -204,10 +205,13 @@ namespace Valnenix.digiDevice
         /// </summary>
         private void DetectConnections()
         {
-            if (inDetectConnections) { return; }
+            lock (detectLock)
+            {
+                if (inDetectConnections) { return; }
+                inDetectConnections = true;
+            }
             try
             {
-                inDetectConnections = true;
                 HybridDictionary newDevices = new HybridDictionary();
                 HybridDictionary newConnections = new HybridDictionary();
                 List<Action> eventList = new List<Action>();

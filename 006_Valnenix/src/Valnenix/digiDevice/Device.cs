@@ -707,15 +707,15 @@ namespace Valnenix.digiDevice
         byte block = 0;
         while (true)
         {
-          byte[] block2 = new byte[256];
-          if ((byteCount = reader.Read(block2, 0, 256)) == 0)
+          byte[] pageData = new byte[256];
+          if ((byteCount = reader.Read(pageData, 0, 256)) == 0)
           {
             OnProgress(new FileProgressEventArgs(progressMinimum, progressLimit, progressLimit));
             break;
           }
           // The final read may be short; resizing sends only the real bytes, without zero padding.
-          Array.Resize(ref block2, byteCount);
-          this.connection.ExecuteCommand(Protocol.OriginalFileWrite(dynamicBlocks[blockID], block, block2));
+          Array.Resize(ref pageData, byteCount);
+          this.connection.ExecuteCommand(Protocol.OriginalFileWrite(dynamicBlocks[blockID], block, pageData));
           if (block == 255)
           {
             block = 0;
@@ -1104,25 +1104,25 @@ namespace Valnenix.digiDevice
       // and handling the DigiDeviceException
       networkInfo = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)112/* Modem network info */));
 
-      byte[] uid1 = new byte[] { };
+      byte[] simNumber = new byte[] { };
       try
       {
         // if Gr35, will return; else exception thrown
-        uid1 = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)118/* Gr35 UID1 */));
+        simNumber = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)118/* Gr35 UID1 */));
       }
       catch (DigiDeviceException)
       { }
 
-      byte[] uid2 = new byte[] { };
+      byte[] imeiNumber = new byte[] { };
       try
       {
         // if Gr35, will return; else exception thrown
-        uid2 = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)119/* Gr35 UID2 */));
+        imeiNumber = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)119/* Gr35 UID2 */));
       }
       catch (DigiDeviceException)
       { }
 
-      return new MobileNetworkInfo(networkInfo, uid1, uid2);
+      return new MobileNetworkInfo(networkInfo, simNumber, imeiNumber);
     }
     public ProxyServer ProxyServer
     {

@@ -240,10 +240,10 @@ namespace Valnenix.digiDevice
         {
             try
             {
-                ObveRix.Utilities.DeviceInterfaceSearcher devices = new ObveRix.Utilities.DeviceInterfaceSearcher(description, deviceId);
-                ObveRix.Utilities.DeviceInterfaceCollection devicesInterface = devices.Get();
+                ObveRix.Utilities.DeviceInterfaceSearcher searcher = new ObveRix.Utilities.DeviceInterfaceSearcher(description, deviceId);
+                ObveRix.Utilities.DeviceInterfaceCollection devices = searcher.Get();
                 List<string> bluetoothPortList = new List<string>();
-                foreach (ObveRix.Utilities.DeviceInterfacePath di in devicesInterface)
+                foreach (ObveRix.Utilities.DeviceInterfacePath di in devices)
                 {
                     if (Regex.IsMatch(di.DeviceDescription, name))
                     {

@@ -517,10 +517,10 @@ namespace Valnenix.digiDevice
                     case Types.VehicleUnit:
                         if (received[21] > 0)
                         {
-                            byte[] tachograpeh = new byte[14];
-                            tachograpeh[0] = received[21];
-                            Array.Copy(received, 8, tachograpeh, 1, 13);
-                            this.filename = ByteArray.ToString(tachograpeh,0,13);
+                            byte[] registration = new byte[14];
+                            registration[0] = received[21];
+                            Array.Copy(received, 8, registration, 1, 13);
+                            this.filename = ByteArray.ToString(registration,0,13);
                         }
                         else
                         {

@@ -98,7 +98,7 @@ namespace Valnenix.digiDevice.Files
 		{
 			// This is Latin-1, one byte per character, so each field's byte length equals its
 			// character count.
-			Encoding cp1252 = Encoding.GetEncoding ( "iso-8859-1" );
+			Encoding latin1 = Encoding.GetEncoding ( "iso-8859-1" );
 			ByteArray header = new ByteArray ( 60 );
 
 			TimeReal time;
@@ -115,7 +115,7 @@ namespace Valnenix.digiDevice.Files
 					header.SetRange ( 0, ByteArray.FromTimeReal ( File.GetLastWriteTime ( this.filename ) ) );
 					// The name is cut to 52 characters and the extension, including its dot, to 4.
 					// From offset 4 this fills at most 56 bytes, the rest of the header.
-					header.SetRange ( 4, cp1252.GetBytes ( ObveRix.Utilities.StringHelper.Left( Path.GetFileNameWithoutExtension ( this.filename ), 52) + ObveRix.Utilities.StringHelper.Left ( Path.GetExtension ( this.filename ),4) ) );
+					header.SetRange ( 4, latin1.GetBytes ( ObveRix.Utilities.StringHelper.Left( Path.GetFileNameWithoutExtension ( this.filename ), 52) + ObveRix.Utilities.StringHelper.Left ( Path.GetExtension ( this.filename ),4) ) );
 
 					return header.ToBytes ();
 				}
@@ -127,10 +127,10 @@ namespace Valnenix.digiDevice.Files
 
 					header.SetRange ( 0, ByteArray.FromTimeReal ( time ) );
 					// The licence number is used when present, otherwise the card number.
-					header.SetRange ( 4, cp1252.GetBytes ( ChangeNull ( driver.DrivingLicenceNumber, driver.CardNumber.ToString () ) ) );
+					header.SetRange ( 4, latin1.GetBytes ( ChangeNull ( driver.DrivingLicenceNumber, driver.CardNumber.ToString () ) ) );
 					// The name is limited to the 40 bytes from offset 20 up to the end of the
 					// header.
-					header.SetRange ( 20, 40, cp1252.GetBytes ( driver.CardHolderSurname.TrimEnd () + " " + driver.CardHolderFirstNames.TrimEnd () ) );
+					header.SetRange ( 20, 40, latin1.GetBytes ( driver.CardHolderSurname.TrimEnd () + " " + driver.CardHolderFirstNames.TrimEnd () ) );
 
 					return header.ToBytes ();
 				}
@@ -140,8 +140,8 @@ namespace Valnenix.digiDevice.Files
 					time = ChangeNull( workshop.LastActivity, workshop.CardValidityBegin);
 
 					header.SetRange ( 0, ByteArray.FromTimeReal ( time ) );
-					header.SetRange ( 4, cp1252.GetBytes ( workshop.CardNumber.ToString () ) );
-					header.SetRange ( 20, 40, cp1252.GetBytes ( workshop.CardHolderSurname.TrimEnd () + " " + workshop.CardHolderFirstNames.TrimEnd () ) );
+					header.SetRange ( 4, latin1.GetBytes ( workshop.CardNumber.ToString () ) );
+					header.SetRange ( 20, 40, latin1.GetBytes ( workshop.CardHolderSurname.TrimEnd () + " " + workshop.CardHolderFirstNames.TrimEnd () ) );
 
 					return header.ToBytes ();
 				}
@@ -151,7 +151,7 @@ namespace Valnenix.digiDevice.Files
 					time = vu.CurrentDateTime;
 
 					header.SetRange ( 0, ByteArray.FromTimeReal ( time ) );
-					header.SetRange ( 4, cp1252.GetBytes ( vu.VehicleRegistrationNumber.Trim ()) );
+					header.SetRange ( 4, latin1.GetBytes ( vu.VehicleRegistrationNumber.Trim ()) );
 
 					if(vu.IsSpecial)
 					{

@@ -64,18 +64,18 @@ namespace Valnenix.digiDevice.Files
 		{
 			if (ByteArray.ToHexString(fileHeader, 0, 4) == "000817FF") { throw new NotSupportedException(); }
 
-			var serial = new ByteArray(60);
+			var header = new ByteArray(60);
 			if (ByteArray.ToTimeReal(fileHeader, 4) == TimeReal.MinValue)
 			{
-				serial.SetRange(0, ByteArray.FromTimeReal(fileLastWrite));
+				header.SetRange(0, ByteArray.FromTimeReal(fileLastWrite));
 			}
 			else
 			{
-				serial.SetRange(0, ByteArray.Subbyte(fileHeader, 4, 4));
+				header.SetRange(0, ByteArray.Subbyte(fileHeader, 4, 4));
 			}
-			serial.SetRange(4, ByteArray.Subbyte(fileHeader, 8, 56));
+			header.SetRange(4, ByteArray.Subbyte(fileHeader, 8, 56));
 
-			return serial.ToBytes();
+			return header.ToBytes();
 		}
 
 		public int Checksum => checksum == 0

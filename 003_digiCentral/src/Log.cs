@@ -50,7 +50,7 @@ namespace digiCentral
                 // Keeps only the low four bits of byte 2, which removes the encryption flag from
                 // the logged copy; the raw packet in state is left unchanged.
                 unencrypted[2] = (byte)(unencrypted[2] & 0x0f);
-                unencrypted.SetRange(4, state.Payload);
+                unencrypted.SetRange(Protocol.PacketBytePosition.Data, state.Payload);
                 text = String.Format(Resources.ReceivedFrom, AddressString(state.RemoteEndPoint), state.Encoding.ToString(), ByteArray.ToHexString(unencrypted.ToBytes(), " "));
             }
             else
@@ -275,7 +275,7 @@ namespace digiCentral
                 // Files are grouped by UTC date plus the block index Hour / LogHoursPerLog. For
                 // example, with 6 hours per log, 14:xx UTC gives "_2". A LogHoursPerLog of 0
                 // throws DivideByZeroException.
-                string logFileName = DateTime.UtcNow.ToString("yyyy-MM-dd") + "_" + (DateTime.UtcNow.Hour / (int)ApplicationSettings.Default.LogHoursPerLog);
+                string logFileName = DateTime.UtcNow.ToString("yyyy-MM-dd") + "_" + (DateTime.UtcNow.Hour / ApplicationSettings.Default.LogHoursPerLog);
                 logFileName = Path.Combine(ApplicationSettings.Default.LogFolder, logFileName + ".log");
                 // The file is opened and closed on every line. Append creates the file when the
                 // date or hour block changes, so there is no rollover logic.

@@ -167,8 +167,8 @@ namespace digiCentral
                 // computed while the last byte is still 0, so it equals the sum of the other
                 // bytes.
                 instruction = new byte[5];                  // header, command, empty length and checksum
-                instruction[0] = Protocol.Packet.Header;
-                instruction[1] = command;
+                instruction[Protocol.PacketBytePosition.Header] = Protocol.Packet.Header;
+                instruction[Protocol.PacketBytePosition.Instruction] = command;
                 instruction[instruction.Length - 1] = Protocol.Packet.GetChecksum(instruction);
             }
 

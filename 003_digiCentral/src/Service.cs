@@ -533,12 +533,12 @@ namespace digiCentral
                 }
                 else
                 {
-                    if (state.ConnectedAt == state.LastActivity && state.ConnectedAt.AddSeconds((int)Properties.ApplicationSettings.Default.FirstCommandTimeout) < DateTime.UtcNow)
+                    if (state.ConnectedAt == state.LastActivity && state.ConnectedAt.AddSeconds(Properties.ApplicationSettings.Default.FirstCommandTimeout) < DateTime.UtcNow)
                     {
                         Log.WriteForceDisconnectInfo(state);
                         state.Close();
                     }
-                    else if (state.LastActivity.AddSeconds((int)Properties.ApplicationSettings.Default.InactivityTimeout) < DateTime.UtcNow)
+                    else if (state.LastActivity.AddSeconds(Properties.ApplicationSettings.Default.InactivityTimeout) < DateTime.UtcNow)
                     {
                         Log.WriteInactivityTimeoutInfo(state);
                         state.Close();
@@ -1102,20 +1102,20 @@ namespace digiCentral
             byte[] value = state.Payload;
             if (state.UseSecureConnection)
             {
-                if (value.Contains((byte)0x02)) // AES 256 CTR
+                if (value.Contains((byte)Protocol.PacketEncryption.AES_256_CTR))
                 {
                     state.Encryption = Protocol.PacketEncryption.AES_256_CTR;
-                    Reply(state, Protocol.Acknowledge(new byte[] { 0x02 }));
+                    Reply(state, Protocol.Acknowledge(new byte[] { (byte)Protocol.PacketEncryption.AES_256_CTR }));
                 }
-                else if (value.Contains((byte)0x01)) // Tacho Stream Cipher
+                else if (value.Contains((byte)Protocol.PacketEncryption.StreamCipher))
                 {
                     state.Encryption = Protocol.PacketEncryption.StreamCipher;
-                    Reply(state, Protocol.Acknowledge(new byte[] { 0x01 }));
+                    Reply(state, Protocol.Acknowledge(new byte[] { (byte)Protocol.PacketEncryption.StreamCipher }));
                 }
-                else if (value.Contains((byte)0x00)) // None
+                else if (value.Contains((byte)Protocol.PacketEncryption.None))
                 {
                     state.Encryption = Protocol.PacketEncryption.None;
-                    Reply(state, Protocol.Acknowledge(new byte[] { 0x00 }));
+                    Reply(state, Protocol.Acknowledge(new byte[] { (byte)Protocol.PacketEncryption.None }));
                 }
                 else
                     Reply(state, Protocol.AcknowledgeFailure());
@@ -1501,9 +1501,9 @@ namespace digiCentral
             }
             else
                 throw new FirmwareFileException(Properties.Resources.FirmwareFileNotRecognised);
-            var direct = FileTransferDirection.Download;
-            string workingFilename = Path.Combine(this.workingDirectory, GetSplitFilename(state.SerialNumber, uid, direct));
-            foreach (string file in Directory.GetFiles(this.workingDirectory, string.Format("{0}_{1}_*.tmp", state.SerialNumber, direct)))
+            var direction = FileTransferDirection.Download;
+            string workingFilename = Path.Combine(this.workingDirectory, GetSplitFilename(state.SerialNumber, uid, direction));
+            foreach (string file in Directory.GetFiles(this.workingDirectory, string.Format("{0}_{1}_*.tmp", state.SerialNumber, direction)))
             {
                 try { File.Delete(file); }
                 catch { }
@@ -1897,14 +1897,12 @@ namespace digiCentral
                     break;
                 case 0x15:
                     var data = state.Payload;
-                    var responseStore = DataStorage.Tasks;
-                    responseStore.Response(state.SerialNumber, (int)ByteArray.ToUInt32(data, 0),
+                    DataStorage.Tasks.Response(state.SerialNumber, (int)ByteArray.ToUInt32(data, 0),
                         (DateTime)ByteArray.ToTimeReal(data, 4), ByteArray.ToIA5String(data, 8, 18), ByteArray.Subbyte(data, 26, 3));
                     Reply(state, Protocol.Acknowledge());
                     break;
                 case 0x1F:
-                    var firmware = DataStorage.Firmware;
-                    firmware.Delivered(state.SerialNumber);
+                    DataStorage.Firmware.Delivered(state.SerialNumber);
                     Reply(state, Protocol.Acknowledge());
                     break;
                 case 0x16:
@@ -1913,8 +1911,7 @@ namespace digiCentral
                     break;
                 case 0x12:
                     // response to pending command
-                    var responseData = state.Payload;
-                    state.Command.Response(state.SerialNumber, responseData);
+                    state.Command.Response(state.SerialNumber, state.Payload);
                     Reply(state, Protocol.Acknowledge());
                     break;
                 default:
@@ -2012,7 +2009,7 @@ namespace digiCentral
                         returnData.SetRange(0x70, ByteArray.FromTimeReal(task.DownloadSetting.DownloadEndDate));
                     }
                     returnData[0x74] = task.DownloadSetting.TREP02;
-                    for (int i = 0; i < 4; i++)
+                    for (int i = 0; i < DownloadSetting.MaxTREP; i++)
                         returnData[0x75 + i] = task.DownloadSetting.TREP[i];
                 }
                 returnData.Append(ByteArray.FromIA5String(message.Left(128)));
@@ -2162,7 +2159,7 @@ namespace digiCentral
                 {
                     if (!socket.Busy)
                     {
-                        state.CompanyCardSocket = (SocketState)socket;
+                        state.CompanyCardSocket = socket;
                         socket.Busy = true;
                         var result = ExecuteCommand(socket, Protocol.CardOpen());
                         Reply(state, Protocol.Acknowledge(result));
@@ -2313,10 +2310,10 @@ namespace digiCentral
             {
                 case 0x71:
                     // Update VU last accessed on vehicle
-                    var lastAccessed = DataStorage.Vehicle;
-                    lastAccessed.Open(state.GroupName, state.Registration);
-                    lastAccessed.LastVUAccessed = (DateTime)ByteArray.ToTimeReal(received, 0);
-                    lastAccessed.Save();
+                    vehicle = DataStorage.Vehicle;
+                    vehicle.Open(state.GroupName, state.Registration);
+                    vehicle.LastVUAccessed = (DateTime)ByteArray.ToTimeReal(received, 0);
+                    vehicle.Save();
                     Reply(state, Protocol.Acknowledge());
                     break;
                 case 0x75:

@@ -432,7 +432,7 @@ namespace digiCentral
                 if (payload == null)
                 {
                     // Get length and encryption type
-                    int len = ByteArray.ToUInt16(Packet, 2) & 0x0FFF;
+                    int len = ByteArray.ToUInt16(Packet, Protocol.PacketBytePosition.Length) & 0x0FFF;
                     bool encrypted = (Packet[2] & 0x80) == 0x80;
 
                     if (len == 0)
@@ -443,7 +443,7 @@ namespace digiCentral
                     {
                         cipherAES.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(ParameterUtilities.CreateKeyParameter("AES", cipherKey.ToBytes()), cipherIV));
                         byte[] decrypted = new byte[cipherAES.GetOutputSize(len)];
-                        int bytesCopied = cipherAES.ProcessBytes(ByteArray.Subbyte(Packet, 4, len), decrypted, 0);
+                        int bytesCopied = cipherAES.ProcessBytes(ByteArray.Subbyte(Packet, Protocol.PacketBytePosition.Data, len), decrypted, 0);
                         cipherAES.DoFinal(decrypted, bytesCopied);
 
                         for (int i = 0; i < Math.Ceiling((decimal)len / (decimal)0x10); ++i)
@@ -454,12 +454,11 @@ namespace digiCentral
                     }
                     else if (encrypted && Encryption == Protocol.PacketEncryption.StreamCipher)
                     {
-                        byte[] decrypted = cipherStream.Decrypt(ByteArray.Subbyte(Packet, 4, len));
-                        payload = decrypted;
+                        payload = cipherStream.Decrypt(ByteArray.Subbyte(Packet, Protocol.PacketBytePosition.Data, len));
                     }
                     else
                     {
-                        payload = ByteArray.Subbyte(Packet, 4, len);
+                        payload = ByteArray.Subbyte(Packet, Protocol.PacketBytePosition.Data, len);
                     }
                 }
                 return payload;
@@ -506,7 +505,7 @@ namespace digiCentral
         public void Send(byte[] data)
         {
             // Modify header to Secure
-            int len = ByteArray.ToUInt16(data, 2) & 0x0FFF;
+            int len = ByteArray.ToUInt16(data, Protocol.PacketBytePosition.Length) & 0x0FFF;
             bool zeroLength = (Packet[2] & 0x10) == 0x10;
             bool requestEncryption = (Packet[2] & 0x40) == 0x40;
             if ((zeroLength && len == 0) || (requestEncryption && Encryption == Protocol.PacketEncryption.None))
@@ -522,13 +521,13 @@ namespace digiCentral
                 data[2] |= 0xA0;	// Turn on Secure Encryption flags.
                 cipherAES.Init(true, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(ParameterUtilities.CreateKeyParameter("AES", cipherKey.ToBytes()), cipherIV));
                 byte[] encrypted = new byte[cipherAES.GetOutputSize(len)];
-                int bytesCopied = cipherAES.ProcessBytes(ByteArray.Subbyte(data, 4, len), encrypted, 0);
+                int bytesCopied = cipherAES.ProcessBytes(ByteArray.Subbyte(data, Protocol.PacketBytePosition.Data, len), encrypted, 0);
                 cipherAES.DoFinal(encrypted, bytesCopied);
                 for (int i = 0; i < Math.Ceiling((decimal)len / (decimal)0x10); ++i)
                 {
                     IncrementByteArray(cipherIV);
                 }
-                Array.Copy(encrypted, 0, data, 4, len);     // Encrypted data.
+                Array.Copy(encrypted, 0, data, Protocol.PacketBytePosition.Data, len);     // Encrypted data.
                 data[data.Length - 1] = 0;                  // Zero previous checksum.
                 data[data.Length - 1] = Protocol.Packet.GetChecksum(data);  // Calculate Checksum
             }
@@ -536,7 +535,7 @@ namespace digiCentral
             {
                 Log.WriteUnencryptedSentInstructionInfo(this, data);
                 data[2] |= 0xA0;	// Turn on Secure Encryption flags.
-                Array.Copy(cipherStream.Encrypt(ByteArray.Subbyte(data, 4, len)), 0, data, 4, len);            // Copy encrypted payload to data buffer.
+                Array.Copy(cipherStream.Encrypt(ByteArray.Subbyte(data, Protocol.PacketBytePosition.Data, len)), 0, data, Protocol.PacketBytePosition.Data, len);            // Copy encrypted payload to data buffer.
                 data[data.Length - 1] = 0;                                  // Zero previous checksum.
                 data[data.Length - 1] = Protocol.Packet.GetChecksum(data);  // Calculate Checksum
             }

@@ -165,10 +165,10 @@ namespace digiCentral
             // length field is 16 bits, so data must not exceed 65535 bytes.
             var length = ByteArray.FromUInt16((ushort)data.Length);
             var packet = new byte[data.Length + 4 + 1];
-            packet[0] = Packet.Header;
-            packet[1] = instruction;
-            length.CopyTo(packet, 2);           
-            data.CopyTo(packet, 4);
+            packet[PacketBytePosition.Header] = Packet.Header;
+            packet[PacketBytePosition.Instruction] = instruction;
+            length.CopyTo(packet, PacketBytePosition.Length);           
+            data.CopyTo(packet, PacketBytePosition.Data);
             // The checksum slot is still 0 here, so summing the whole array equals summing
             // everything before it.
             packet[packet.Length - 1] = Packet.GetChecksum(packet);
@@ -277,7 +277,7 @@ namespace digiCentral
             }
             // Any instruction from 0xA0 to 0xAF has high nibble 0x0A and is handled as an
             // acknowledge.
-            if (((int)received[(int)PacketBytePosition.Instruction]) / 0x10 == Instructions.Groups.Acknowledge)
+            if (((int)received[PacketBytePosition.Instruction]) / 0x10 == Instructions.Groups.Acknowledge)
             {
                 ReceiveAcknowledge();
             }
@@ -290,7 +290,7 @@ namespace digiCentral
 
             // A declared length over 4091 would overrun the 4096-byte buffer (4 + 4092 + 1 =
             // 4097); negative values from the signed read are rejected too.
-            var dataLength = ByteArray.ToInt16(received, 2);
+            var dataLength = ByteArray.ToInt16(received, PacketBytePosition.Length);
             var packetLength = 4 + dataLength + 1;
             if (dataLength < 0 || packetLength > received.Length)
             {
@@ -325,7 +325,7 @@ namespace digiCentral
         /// </summary>
         void ReceiveAcknowledge()
         {
-            switch (received[(int)(PacketBytePosition.Instruction)])
+            switch (received[PacketBytePosition.Instruction])
             {
                 case Instructions.Acknowledge.Error:
                     ReceiveError();
@@ -338,11 +338,11 @@ namespace digiCentral
                 default:
                     // E.g. length 3 moves bytes 4 to 6 to positions 0 to 2; header, length and
                     // checksum are dropped.
-                    var length = ByteArray.ToInt16(received, 2);
+                    var length = ByteArray.ToInt16(received, PacketBytePosition.Length);
                     // Move ack data to index 0
                     if (length > 0)
                     {
-                        Array.Copy(received, (int)(PacketBytePosition.Data), received, 0, length);
+                        Array.Copy(received, PacketBytePosition.Data, received, 0, length);
                         Array.Resize(ref received, length);
                     }
                     else
@@ -359,25 +359,25 @@ namespace digiCentral
         /// </summary>
         void ReceiveError()
         {
-            var length = ByteArray.ToInt16(received, 2);
+            var length = ByteArray.ToInt16(received, PacketBytePosition.Length);
             if (length == 2)
             {
-                throw new DigiCentralException(string.Format(Resources.GeneralError, ByteArray.ToHexString(received, (int)(PacketBytePosition.Data), 2)));
+                throw new DigiCentralException(string.Format(Resources.GeneralError, ByteArray.ToHexString(received, PacketBytePosition.Data, 2)));
 
             }
             if (length > 2)
             {
                 // Only these two command codes, built from digiCentralServer, are checked for the
                 // UnauthorisedDevice completion.
-                if ((received[(int)PacketBytePosition.Data] == (0xD0 | ((int)(Command.CommandNumber.digiCentralServer) << 2|0x01))) ||
-                    (received[(int)PacketBytePosition.Data] == (0xD0 | ((int)(Command.CommandNumber.digiCentralServer) << 2|0x03))))
+                if ((received[PacketBytePosition.Data] == (0xD0 | ((int)(Command.CommandNumber.digiCentralServer) << 2|0x01))) ||
+                    (received[PacketBytePosition.Data] == (0xD0 | ((int)(Command.CommandNumber.digiCentralServer) << 2|0x03))))
                 {
-                    if (received[(int)PacketBytePosition.Data + 1] == (int)Command.Completion.UnauthorisedDevice)
+                    if (received[PacketBytePosition.Data + 1] == (int)Command.Completion.UnauthorisedDevice)
                     {
-                        throw new UnauthorisedDeviceException(ByteArray.ToIA5String(received, (int)PacketBytePosition.Data + 2, length - 2));
+                        throw new UnauthorisedDeviceException(ByteArray.ToIA5String(received, PacketBytePosition.Data + 2, length - 2));
                     }
                 }
-                throw new DigiCentralException(ByteArray.ToIA5String(received, (int)(PacketBytePosition.Data + 2), length - 2));
+                throw new DigiCentralException(ByteArray.ToIA5String(received, PacketBytePosition.Data + 2, length - 2));
             }
             throw new DigiCentralException(string.Format(Resources.GeneralError, 0));
         }

@@ -56,13 +56,11 @@ namespace digiCentralXMLManager
             this.assemblyInfo.AppendLine();
 
             this.listAssembly.Items.Clear();
-            // The loop variable is an Info that hides the StringBuilder field of the same name;
-            // inside the loop the builder is reachable only as this.assemblyInfo.
-            foreach(Info assemblyInfo in GetUsedAssemblyList(Assembly.GetExecutingAssembly()))
+            foreach(Info info in GetUsedAssemblyList(Assembly.GetExecutingAssembly()))
             {
-                this.listAssembly.Items.Add(assemblyInfo.Name).SubItems.AddRange(new[] { assemblyInfo.Version, assemblyInfo.Location });
-                this.assemblyInfo.AppendLine(string.Format("{0}, {1}", assemblyInfo.Name, assemblyInfo.Version));
-                this.assemblyInfo.AppendLine(assemblyInfo.Location);
+                this.listAssembly.Items.Add(info.Name).SubItems.AddRange(new[] { info.Version, info.Location });
+                this.assemblyInfo.AppendLine(string.Format("{0}, {1}", info.Name, info.Version));
+                this.assemblyInfo.AppendLine(info.Location);
                 this.assemblyInfo.AppendLine();
             }
             this.listAssembly.ListViewItemSorter = new ListViewAssemblyComparer();

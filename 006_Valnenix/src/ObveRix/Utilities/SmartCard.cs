@@ -129,8 +129,7 @@ namespace ObveRix.Utilities
                     {
                         // Splitting on NUL leaves empty entries between the terminators; the
                         // TrimEnd check drops them and any blank padding.
-                        string[] str = mszReaders.Split('\0');
-                        foreach (string s in str)
+                        foreach (string s in mszReaders.Split('\0'))
                             if (s.TrimEnd().Length > 0)
                                 readers.Add(s);
                     }

@@ -36,13 +36,13 @@ namespace Valnenix.digiDevice
             get
             {
                 // Active low: bit 0x1 of byte 16 clear reads as Set.
-                return (((this.data[16] & (int)0x1) != (int)0x1) ? Bit.Set : Bit.Reset);
+                return (((this.data[16] & 0x1) != 0x1) ? Bit.Set : Bit.Reset);
             }
             set
             {
                 // Clears the bit for true and sets it for false, keeping the active-low sense; the
                 // other bits of byte 16 stay as they are.
-                this.data[16] = (byte)((value) ? (this.data[16] & ~(int)0x1) : (this.data[16] | (int)0x1));
+                this.data[16] = (byte)((value) ? (this.data[16] & ~0x1) : (this.data[16] | 0x1));
             }
         }
 
@@ -53,11 +53,11 @@ namespace Valnenix.digiDevice
             get
             {
                 // Same rule as Input0 for bit 0x2 of byte 16.
-                return (((this.data[16] & (int)0x2) != (int)0x2) ? Bit.Set : Bit.Reset);
+                return (((this.data[16] & 0x2) != 0x2) ? Bit.Set : Bit.Reset);
             }
             set
             {
-                this.data[16] = (byte)((value) ? (this.data[16] & ~(int)0x2) : (this.data[16] | (int)0x2));
+                this.data[16] = (byte)((value) ? (this.data[16] & ~0x2) : (this.data[16] | 0x2));
             }
         }
 
@@ -69,11 +69,11 @@ namespace Valnenix.digiDevice
             {
                 // Bit 0x4 of byte 16, active low like the inputs. A byte 16 value of 0xFB reads as
                 // Set here while Input0 and Input1 read Reset.
-                return (((this.data[16] & (int)0x4) != (int)0x4) ? Bit.Set : Bit.Reset);
+                return (((this.data[16] & 0x4) != 0x4) ? Bit.Set : Bit.Reset);
             }
             set
             {
-                this.data[16] = (byte)((value) ? (this.data[16] & ~(int)0x4) : (this.data[16] | (int)0x4));
+                this.data[16] = (byte)((value) ? (this.data[16] & ~0x4) : (this.data[16] | 0x4));
             }
         }
 
@@ -84,12 +84,12 @@ namespace Valnenix.digiDevice
             get
             {
                 // Log bits in byte 17 are active high, the opposite sense of byte 16.
-                return (((this.data[17] & (int)0x1) == (int)0x1) ? Bit.Set : Bit.Reset);
+                return (((this.data[17] & 0x1) == 0x1) ? Bit.Set : Bit.Reset);
             }
             set
             {
                 // True sets bit 0x1 and false clears it; the other bits of byte 17 stay unchanged.
-                this.data[17] = (byte)((value) ? (this.data[17] | (int)0x1) : this.data[17] & ~(int)0x1);
+                this.data[17] = (byte)((value) ? (this.data[17] | 0x1) : this.data[17] & ~0x1);
             }
         }
 
@@ -99,11 +99,11 @@ namespace Valnenix.digiDevice
         {
             get
             {
-                return (((this.data[17] & (int)0x2) == (int)0x2) ? Bit.Set : Bit.Reset);
+                return (((this.data[17] & 0x2) == 0x2) ? Bit.Set : Bit.Reset);
             }
             set
             {
-                this.data[17] = (byte)((value) ? (this.data[17] | (int)0x2) : this.data[17] & ~(int)0x2);
+                this.data[17] = (byte)((value) ? (this.data[17] | 0x2) : this.data[17] & ~0x2);
             }
         }
 
@@ -114,11 +114,11 @@ namespace Valnenix.digiDevice
             get
             {
                 // Bit 0x4 of byte 17, active high.
-                return (((this.data[17] & (int)0x4) == (int)0x4) ? Bit.Set : Bit.Reset);
+                return (((this.data[17] & 0x4) == 0x4) ? Bit.Set : Bit.Reset);
             }
             set
             {
-                this.data[17] = (byte)((value) ? (this.data[17] | (int)0x4) : this.data[17] & ~(int)0x4);
+                this.data[17] = (byte)((value) ? (this.data[17] | 0x4) : this.data[17] & ~0x4);
             }
         }
 

@@ -36,12 +36,12 @@ namespace Valnenix.digiDevice
             get
             {
                 // Active low: bit 0x4 of byte 16 clear means Set.
-                return (((this.data[16] & (int)0x4) != (int)0x4) ? Bit.Set : Bit.Reset);
+                return (((this.data[16] & 0x4) != 0x4) ? Bit.Set : Bit.Reset);
             }
             set
             {
                 // Inverse write that matches the getter, touching only bit 0x4.
-                this.data[16] = (byte)((value) ? (this.data[16] & ~(int)0x4) : (this.data[16] | (int)0x4));
+                this.data[16] = (byte)((value) ? (this.data[16] & ~0x4) : (this.data[16] | 0x4));
             }
         }
 
@@ -52,11 +52,11 @@ namespace Valnenix.digiDevice
             get
             {
                 // Active high, unlike SupplyVoltage: bit 0x4 of byte 17 set means Set.
-                return (((this.data[17] & (int)0x4) == (int)0x4) ? Bit.Set : Bit.Reset);
+                return (((this.data[17] & 0x4) == 0x4) ? Bit.Set : Bit.Reset);
             }
             set
             {
-                this.data[17] = (byte)((value) ? (this.data[17] | (int)0x4) : this.data[17] & ~(int)0x4);
+                this.data[17] = (byte)((value) ? (this.data[17] | 0x4) : this.data[17] & ~0x4);
             }
         }
 

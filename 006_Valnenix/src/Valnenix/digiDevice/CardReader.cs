@@ -349,7 +349,7 @@ namespace Valnenix.digiDevice
             if (IsFirmwareFile(df))
             {
                 Types type = df.Type;
-                int length = (int)df.Length;
+                int length = df.Length;
                 bool isKeyed = false;
                 // Byte 4 of the device file header marks a keyed firmware image; only then is the
                 // 64-byte block at the start of the file skipped.
@@ -365,7 +365,7 @@ namespace Valnenix.digiDevice
                         // For a keyed upgrade file the first 0x40 bytes are not sent, so the
                         // announced length must shrink by the same 64 to match what UploadFile
                         // transmits. With a 65,600-byte file, 65,536 bytes are announced and sent.
-                        length = (int)length - 64;
+                        length = length - 64;
                         fs.Position = 0X40;
                     }
                     // The device must receive the file-create command with the final length and
@@ -1206,7 +1206,7 @@ namespace Valnenix.digiDevice
             byte[] batteryLevel = connection.ExecuteCommand(Protocol.BatteryLevel());
             // The device reports the level in eighths, and values above 8 are capped. A raw value
             // of 5 gives 5/8 × 100 = 62 after truncation toward zero.
-            return (int)(((double)Math.Min((int)8, (int)batteryLevel[0]) / 8d) * 100);
+            return (int)(((double)Math.Min(8, (int)batteryLevel[0]) / 8d) * 100);
         }
 
         /// <summary>

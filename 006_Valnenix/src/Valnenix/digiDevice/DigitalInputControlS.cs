@@ -38,13 +38,13 @@ namespace Valnenix.digiDevice
             {
                 // Input bits are active low: a cleared 0x20 in byte 12 reads as Set. With byte 12
                 // = 0xDF the input is Set, with 0xFF it is Reset.
-                return (((this.data[12] & (int)0x20) != (int)0x20) ? Bit.Set : Bit.Reset);
+                return (((this.data[12] & 0x20) != 0x20) ? Bit.Set : Bit.Reset);
             }
             set
             {
                 // Setting true clears the bit and setting false sets it, which keeps the
                 // active-low sense of the getter.
-                this.data[12] = (byte)((value) ? (this.data[12] & ~(int)0x20) : (this.data[12] | (int)0x20));
+                this.data[12] = (byte)((value) ? (this.data[12] & ~0x20) : (this.data[12] | 0x20));
             }
         }
 
@@ -56,11 +56,11 @@ namespace Valnenix.digiDevice
             {
                 // Log bits are active high, unlike the input in byte 12: 0x20 set in byte 13 reads
                 // as Set.
-                return (((this.data[13] & (int)0x20) == (int)0x20) ? Bit.Set : Bit.Reset);
+                return (((this.data[13] & 0x20) == 0x20) ? Bit.Set : Bit.Reset);
             }
             set
             {
-                this.data[13] = (byte)((value) ? (this.data[13] | (int)0x20) : this.data[13] & ~(int)0x20);
+                this.data[13] = (byte)((value) ? (this.data[13] | 0x20) : this.data[13] & ~0x20);
             }
         }
 
@@ -71,11 +71,11 @@ namespace Valnenix.digiDevice
             get
             {
                 // Same active-low rule as Input5, applied to bit 0x20 of byte 14.
-                return (((this.data[14] & (int)0x20) != (int)0x20) ? Bit.Set : Bit.Reset);
+                return (((this.data[14] & 0x20) != 0x20) ? Bit.Set : Bit.Reset);
             }
             set
             {
-                this.data[14] = (byte)((value) ? (this.data[14] & ~(int)0x20) : (this.data[14] | (int)0x20));
+                this.data[14] = (byte)((value) ? (this.data[14] & ~0x20) : (this.data[14] | 0x20));
             }
         }
 

@@ -32,13 +32,13 @@ namespace Valnenix.digiDevice
             get
             {
                 // Output bits in byte 15 are active low: bit 0x1 clear means Set.
-                return (((this.data[15] & (int)0x1) != (int)0x1) ? Bit.Set : Bit.Reset);
+                return (((this.data[15] & 0x1) != 0x1) ? Bit.Set : Bit.Reset);
             }
             set
             {
                 // Inverse write that matches the getter; bits other than 0x1 in byte 15 stay
                 // unchanged.
-                this.data[15] = (byte)((value) ? (this.data[15] & ~(int)0x1) : (this.data[15] | (int)0x1));
+                this.data[15] = (byte)((value) ? (this.data[15] & ~0x1) : (this.data[15] | 0x1));
             }
         }
 
@@ -50,11 +50,11 @@ namespace Valnenix.digiDevice
             {
                 // Same byte as Output0 but bit 0x2, so both outputs share byte 15 and each setter
                 // changes only its own bit.
-                return (((this.data[15] & (int)0x2) != (int)0x2) ? Bit.Set : Bit.Reset);
+                return (((this.data[15] & 0x2) != 0x2) ? Bit.Set : Bit.Reset);
             }
             set
             {
-                this.data[15] = (byte)((value) ? (this.data[15] & ~(int)0x2) : (this.data[15] | (int)0x2));
+                this.data[15] = (byte)((value) ? (this.data[15] & ~0x2) : (this.data[15] | 0x2));
             }
         }
 

@@ -126,7 +126,7 @@ namespace Valnenix.digiDevice
                 if (index < collection.Count - 1)
                 {
                     index++;
-                    current = (Language)(collection[index]);
+                    current = collection[index];
                     return true;
                 }
                 index = collection.Count;
@@ -286,7 +286,7 @@ namespace Valnenix.digiDevice
                 if (index < collection.Count - 1)
                 {
                     index++;
-                    current = (CardReaderLanguage)(collection[index]);
+                    current = collection[index];
                     return true;
                 }
                 index = collection.Count;

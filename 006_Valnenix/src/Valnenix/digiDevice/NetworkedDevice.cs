@@ -329,7 +329,6 @@ namespace Valnenix.digiDevice
                     insertPos += dataLength;
                     if (insertPos >= 4)
                     {
-                        int packetLength = ByteArray.ToInt16(buffer, 2);
                         this.BeginReceive(insertPos, buffer.Length - insertPos, ReceiveData);
                     }
                     else
@@ -426,10 +425,10 @@ namespace Valnenix.digiDevice
             ByteArray data = new ByteArray(ByteArray.Subbyte(buffer, 4, ByteArray.ToUInt16(buffer, 2)));
             switch (buffer[1])
             {
-                case (byte)Protocol.Instructions.Device.Hi:
+                case Protocol.Instructions.Device.Hi:
                     ProcessInstructionDeviceHi();
                     break;
-                case (byte)Protocol.Instructions.Device.Authenticate:
+                case Protocol.Instructions.Device.Authenticate:
                     {
                         if (ObveRix.Cryptography.Numeric.Decrypt(data.ToIA5String(0, 9)) == ByteArray.ToUInt24(ByteArray.FromTimeReal(this.ConnectedAt), 1))
                         {
@@ -439,11 +438,11 @@ namespace Valnenix.digiDevice
                         else
                         {
                             this.authenticated = false;
-                            this.Send(Protocol.AcknowledgeError((byte)Protocol.Instructions.Device.Authenticate, (byte)Protocol.AcknowledgeErrors.General));
+                            this.Send(Protocol.AcknowledgeError(Protocol.Instructions.Device.Authenticate, Protocol.AcknowledgeErrors.General));
                         }
                     }
                      break;
-                case (byte)Protocol.Instructions.Device.Date:
+                case Protocol.Instructions.Device.Date:
                     this.Send(Protocol.Acknowledge(ByteArray.FromTimeReal(DateTime.UtcNow)));
                      break;
                 default:
@@ -458,7 +457,7 @@ namespace Valnenix.digiDevice
             this.SerialNumber = data.ToIA5String(0, 8);
             if (String.IsNullOrEmpty(this.SerialNumber))
             {
-                this.Send(Protocol.AcknowledgeError((byte)Protocol.Instructions.Device.Hi, (byte)Protocol.AcknowledgeErrors.General));
+                this.Send(Protocol.AcknowledgeError(Protocol.Instructions.Device.Hi, Protocol.AcknowledgeErrors.General));
             }
             else
             {
@@ -469,7 +468,7 @@ namespace Valnenix.digiDevice
         }
         private void ProcessInstructionTask()
         {
-            if (buffer[1] == (byte)Protocol.Instructions.Task.Check)
+            if (buffer[1] == Protocol.Instructions.Task.Check)
             {
                 ProcessInstructionTaskCheck();
             }
@@ -594,7 +593,7 @@ namespace Valnenix.digiDevice
         {
             if (String.IsNullOrEmpty(this.FirmwareUpgrade))
             {
-                this.Send(Protocol.AcknowledgeError((byte)Protocol.Instructions.SplitFile.Info, (byte)Protocol.AcknowledgeErrors.General));
+                this.Send(Protocol.AcknowledgeError(Protocol.Instructions.SplitFile.Info, Protocol.AcknowledgeErrors.General));
             }
             else
             {
@@ -711,7 +710,7 @@ namespace Valnenix.digiDevice
 
             switch (buffer[1])
             {
-                case (byte)Protocol.Instructions.SplitFile.Create:
+                case Protocol.Instructions.SplitFile.Create:
                     {
                         if (this.SplitFileOpen(uid, FileTransferDirection.Upload))
                         {
@@ -733,7 +732,7 @@ namespace Valnenix.digiDevice
                         }
                     }
                     break;
-                case (byte)Protocol.Instructions.SplitFile.Write:
+                case Protocol.Instructions.SplitFile.Write:
                     if (this.SplitFileCheck(uid, FileTransferDirection.Upload))
                     {
                         try
@@ -747,10 +746,10 @@ namespace Valnenix.digiDevice
                     }
 
                     break;
-                case (byte)Protocol.Instructions.SplitFile.Info:
+                case Protocol.Instructions.SplitFile.Info:
                     this.ProcessInstructionSplitFileInfo(uid);
                     break;
-                case (byte)Protocol.Instructions.SplitFile.Read:
+                case Protocol.Instructions.SplitFile.Read:
                     if (this.SplitFileCheck(uid, FileTransferDirection.Download))
                     {
                         try
@@ -763,7 +762,7 @@ namespace Valnenix.digiDevice
                         }
                     }
                     break;
-                case (byte)Protocol.Instructions.SplitFile.Complete:
+                case Protocol.Instructions.SplitFile.Complete:
                     {
                         string filePath = Path.Combine(this.workingDirectory, this.GetSplitFilename(this.SerialNumber, uid, FileTransferDirection.Download));
                         if (File.Exists(filePath))
@@ -822,7 +821,7 @@ namespace Valnenix.digiDevice
             }
             else
             {
-                Send(Protocol.AcknowledgeError(buffer[1],(byte)Protocol.InvalidUidField));
+                Send(Protocol.AcknowledgeError(buffer[1],Protocol.InvalidUidField));
             }
 
             return false;

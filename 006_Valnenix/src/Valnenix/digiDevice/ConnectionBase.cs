@@ -64,7 +64,7 @@ namespace Valnenix.digiDevice
             if (!Packet.CheckChecksum(received))
                 throw new ChecksumFailureException();
 
-            if ((received[1] >> 4) == 0x0A)
+            if ((received[1] >> 4) == Instructions.Groups.Acknowledge)
                 ReceiveAcknowledge();
             else
                 throw new CommandReplyNotRecognisedException();
@@ -74,12 +74,12 @@ namespace Valnenix.digiDevice
         {
             switch (received[1])
             {
-                case 0xAB: OnBatteryLow(EventArgs.Empty);
-                    goto case 0xA0;
-                case 0xAE: ReceiveError();
-                    goto case 0xA0;
-                case 0xAF: throw new CommandNotRecognisedException();
-                case 0xA0:
+                case Instructions.Acknowledge.BatteryLow: OnBatteryLow(EventArgs.Empty);
+                    goto case Instructions.Acknowledge.OK;
+                case Instructions.Acknowledge.Error: ReceiveError();
+                    goto case Instructions.Acknowledge.OK;
+                case Instructions.Acknowledge.Failure: throw new CommandNotRecognisedException();
+                case Instructions.Acknowledge.OK:
                     int len = ByteArray.ToInt16(received, 2);
                     if (len > 0)
                     {

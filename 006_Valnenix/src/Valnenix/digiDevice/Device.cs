@@ -537,7 +537,7 @@ namespace Valnenix.digiDevice
       switch (this.FileSystem)
       {
         case FileSystem.Original :
-          byte[] fileBlock = this.connection.ExecuteCommand(Protocol.OriginalFileRead((byte)file.FileID, 128));
+          byte[] fileBlock = this.connection.ExecuteCommand(Protocol.OriginalFileRead((byte)file.FileID, Protocol.Memory.AnalysisFilePageOffset));
           // Byte 3 of the first block gives the size in 128-byte units minus one. For example, 3
           // gives (3 + 1) * 128 = 512 bytes, which is progressExpected = 2 blocks of 256.
           int expectedLength = (fileBlock[3] + 1) * 128;        // specified maximum
@@ -547,12 +547,12 @@ namespace Valnenix.digiDevice
           Valnenix.System.ByteArray buffer = new ByteArray(0);
           // Analysis data starts at sub-block 128 of the file, so progress is reported relative to
           // 128.
-          int block = 128;
+          int block = Protocol.Memory.AnalysisFilePageOffset;
           do
           {
             buffer.Append(fileBlock, Math.Min(256, expectedLength - buffer.Length));
             block++;
-            this.OnProgress(new FileProgressEventArgs(progressMinimum, progressExpected, block - 128));
+            this.OnProgress(new FileProgressEventArgs(progressMinimum, progressExpected, block - Protocol.Memory.AnalysisFilePageOffset));
             // The check comes after the append, so the block already read is always used before
             // any further read.
             if (buffer.Length >= expectedLength) break;
@@ -636,9 +636,9 @@ namespace Valnenix.digiDevice
           // The device allocates in 64 KiB blocks, with at most 127 per file. For example, 200,000
           // bytes needs ceil(3.05) = 4 blocks; the largest accepted size is 127 * 65536 =
           // 8,323,072 bytes.
-          if (Math.Ceiling(1.0M * (decimal)file.Length / 65536) > 127) throw new Valnenix.digiDevice.FileSizeExceededException();
+          if (Math.Ceiling(1.0M * (decimal)file.Length / Protocol.Memory.BlockSize) > Protocol.Memory.MaxBlocksPerFile) throw new Valnenix.digiDevice.FileSizeExceededException();
 
-          if (Math.Ceiling(1.0M * (decimal)file.Length / 65536) > freeBlocks)
+          if (Math.Ceiling(1.0M * (decimal)file.Length / Protocol.Memory.BlockSize) > freeBlocks)
             throw new MemoryFullException(freeBlocks, file.Length);
           return this.UploadFileSDFileSystem(filename, fileType, header);
         default:
@@ -686,9 +686,9 @@ namespace Valnenix.digiDevice
 
         // This uses the size after any 64-byte strip, so a stripped upgrade can be exactly 64
         // bytes over the plain limit.
-        if (Math.Ceiling(1.0M * (decimal)fileSize / 65536) > 127) throw new Valnenix.digiDevice.FileSizeExceededException();
+        if (Math.Ceiling(1.0M * (decimal)fileSize / Protocol.Memory.BlockSize) > Protocol.Memory.MaxBlocksPerFile) throw new Valnenix.digiDevice.FileSizeExceededException();
 
-        if (Math.Ceiling(1.0M * (decimal)fileSize / 65536) > freeBlocks)
+        if (Math.Ceiling(1.0M * (decimal)fileSize / Protocol.Memory.BlockSize) > freeBlocks)
           throw new MemoryFullException(freeBlocks, fileSize);
         this.connection.RequestTimeout = 10;
         byte[] bytes = this.connection.ExecuteCommand(Protocol.OriginalFileCreate(fileType, fileSize, file.GetDeviceFileHeader()));

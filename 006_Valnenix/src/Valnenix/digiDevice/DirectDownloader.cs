@@ -903,18 +903,18 @@ namespace Valnenix.digiDevice
             switch (this.options.Activities)
             {
                 // 255 means the whole downloadable period.
-                case 255:
+                case (int)VUDownloadOptions.TREP02.All:
                     activityStartDate = downloadablePeriod.minDownloadableTime;
                     activityEndDate = downloadablePeriod.maxDownloadableTime;
                     break;
                 // 252 means the requested StartDate and EndDate, clamped to the period.
-                case 252:
+                case (int)VUDownloadOptions.TREP02.DateRange:
                     activityStartDate = TimeReal.Last(downloadablePeriod.minDownloadableTime, this.options.StartDate);
                     activityEndDate = TimeReal.First(downloadablePeriod.maxDownloadableTime, this.options.EndDate);
                     break;
                 // 253 means from the day of the previous download up to the period end. The gen2
                 // record is tried first, then gen1.
-                case 253:
+                case (int)VUDownloadOptions.TREP02.SinceLastDownload:
                     TimeReal dl;
                     var G2ActData = (VUDownloadActivityData_G2)vu.GetDataModel("7621", RecordType.VUDownloadActivityData);
                     if (G2ActData != null)

@@ -12,7 +12,7 @@ namespace Valnenix.digiDevice {
 		/// gives 2.
 		/// </summary>
 		public MemoryFullException(Int32 freeBlocks, Int64 fileSize)
-			: base(String.Format(Resources.MemoryNearlyFull, freeBlocks, fileSize / 65536 + 1)) {
+			: base(String.Format(Resources.MemoryNearlyFull, freeBlocks, fileSize / Protocol.Memory.BlockSize + 1)) {
 		}
 	}
 

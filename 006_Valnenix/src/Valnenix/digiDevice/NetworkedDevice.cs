@@ -303,7 +303,7 @@ namespace Valnenix.digiDevice
                 if (this.EndReceive(ar) > 0)
                 {
                     // 0x55
-                    if (buffer[0] == 0x55)
+                    if (buffer[0] == Protocol.Packet.Header)
                     {
                         insertPos++;
                         this.BeginReceive(insertPos, 3, LocateLength);
@@ -410,7 +410,7 @@ namespace Valnenix.digiDevice
 
         private void ProcessInstructionAcknowledge()
         {
-            if (buffer[1] == 0xAA)
+            if (buffer[1] == Protocol.Instructions.Acknowledge.Ask)
             {
                 this.Send(Protocol.Acknowledge());
             }

@@ -84,7 +84,7 @@ namespace Valnenix.digiDevice
         public static byte[] AcknowledgeError(byte instruction, string error)
         {
             // A zero error code is sent when only a text description is given.
-            return AcknowledgeError(instruction, (byte)0, error);
+            return AcknowledgeError(instruction, AcknowledgeErrors.General, error);
         }
 
         /// <summary>

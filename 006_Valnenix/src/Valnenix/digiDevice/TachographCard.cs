@@ -95,7 +95,7 @@ namespace Valnenix.digiDevice
             APDUCommand command = new APDUCommand(Prototypes.SelectDF);
             command.Data = new byte[] { 0xFF, 0x54, 0x41, 0x43, 0x48, 0x4F };
             APDUResponse response = Transmit(command);
-            if (response.Status == 0x9000)
+            if (response.Status == SmartCard.SC_OK)
                 return true;
             else
                 return false;
@@ -106,7 +106,7 @@ namespace Valnenix.digiDevice
             APDUCommand command = new APDUCommand(Prototypes.SelectDF);
             command.Data = new byte[] { 0xFF, 0x53, 0x4D, 0x52, 0x44, 0x54 };
             APDUResponse response = Transmit(command);
-            if (response.Status == 0x9000)
+            if (response.Status == SmartCard.SC_OK)
                 return true;
             else
                 return false;
@@ -119,7 +119,7 @@ namespace Valnenix.digiDevice
             APDUResponse response = Transmit(command);
             // Only the two file identifier bytes go into the message, so commandData must hold at
             // least two bytes.
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
                 throw new CardReadingException(string.Format(Properties.Resources.CardSelectError, commandData[0], commandData[1]));
         }
 
@@ -143,7 +143,7 @@ namespace Valnenix.digiDevice
             APDUCommand command = new APDUCommand(Prototypes.SelectEF);
             command.Data = commandData;
             APDUResponse response = Transmit(command);
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
                 throw new CardReadingException(string.Format(Properties.Resources.CardSelectError, commandData[0], commandData[1]));
             certificate.Append(commandData);
             
@@ -154,7 +154,7 @@ namespace Valnenix.digiDevice
             // bytes, which is enough to size the rest of the read.
             command.ResponseLength = 0x05;
             response = Transmit(command);
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
                 throw new CardReadingException(string.Format(Properties.Resources.CardReadError, commandData[0], commandData[1]));
             if (response.Data.Length < 2)
                 throw new CardReadingException(string.Format(Properties.Resources.CardReadError, commandData[0], commandData[1]));
@@ -192,7 +192,7 @@ namespace Valnenix.digiDevice
                 command.Parameter2 = (byte)(i % 0x100);
                 command.ResponseLength = (byte)Math.Min(0xFF, length - i);
                 response = Transmit(command);
-                if (response.Status != 0x9000)
+                if (response.Status != SmartCard.SC_OK)
                     throw new CardReadingException(string.Format(Properties.Resources.CardReadError, commandData[0], commandData[1]));
                 responseData.Append(response.Data);
             }
@@ -213,7 +213,7 @@ namespace Valnenix.digiDevice
             APDUCommand command = new APDUCommand(Prototypes.SelectEF);
             command.Data = commandData;
             APDUResponse response = Transmit(command);
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
                 throw new CardReadingException(string.Format(Properties.Resources.CardSelectError, commandData[0], commandData[1]));
             responseData.Append(commandData);
             responseData.Append(new byte[] { tag });
@@ -231,7 +231,7 @@ namespace Valnenix.digiDevice
                     command.Parameter2 = (byte)(i % 0x100);
                     command.ResponseLength = (byte)Math.Min(0xFF, responseLength - i);
                     response = Transmit(command);
-                    if (response.Status != 0x9000)
+                    if (response.Status != SmartCard.SC_OK)
                         throw new CardReadingException(string.Format(Properties.Resources.CardReadError, commandData[0], commandData[1]));
                     responseData.Append(response.Data);
                     // Each loop adds 0xFF even on a short read. The next offset assumes the card
@@ -249,7 +249,7 @@ namespace Valnenix.digiDevice
                         command.Data = new byte[] { 0x54, 0x02, (byte)(i / 0x100), (byte)(i % 0x100) };
                     command.ResponseLength = 0x00;
                     response = Transmit(command);
-                    if (response.Status != 0x9000)
+                    if (response.Status != SmartCard.SC_OK)
                         throw new CardReadingException(string.Format(Properties.Resources.CardReadError, commandData[0], commandData[1]));
                     // The card replies with a 0x53 discretionary-data object, and only its value
                     // is kept.
@@ -295,17 +295,17 @@ namespace Valnenix.digiDevice
             APDUResponse response = Transmit(command);
             // Status 0x6700 is a wrong-length reply. The hash is sent again with no Le, because
             // some cards reject the default one.
-            if (response.Status == 0x6700)
+            if (response.Status == SmartCard.WRONG_LENGTH)
             {
                 command.ResponseLength = null;
                 response = Transmit(command);
             }
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
                 throw new CardReadingException(string.Format(Properties.Resources.CardPerformHashError, commandData[0], commandData[1]));
             command = new APDUCommand(Prototypes.GetSignature);
             command.ResponseLength = signatureLength;
             response = Transmit(command);
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
                 throw new CardReadingException(string.Format(Properties.Resources.CardGetSignatureError, commandData[0], commandData[1]));
             responseData.Append(commandData);
             responseData.Append(new byte[] { (byte)(tag + 0x01) });
@@ -323,14 +323,14 @@ namespace Valnenix.digiDevice
             APDUCommand command = new APDUCommand(Prototypes.SelectEF);
             command.Data = commandData;
             APDUResponse response = Transmit(command);
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
                 throw new CardReadingException(string.Format(Properties.Resources.CardSelectError, commandData[0], commandData[1]));
             command = new APDUCommand(Prototypes.UpdateBinary);
             command.Parameter1 = (byte)(offset / 0x100);
             command.Parameter2 = (byte)(offset % 0x100);
             command.Data = data;
             response = Transmit(command);
-            if (response.Status != 0x9000)
+            if (response.Status != SmartCard.SC_OK)
                 throw new CardReadingException(string.Format(Properties.Resources.CardUpdateBinaryError, commandData[0], commandData[1]));
         }
 

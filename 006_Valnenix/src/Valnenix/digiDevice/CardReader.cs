@@ -226,7 +226,7 @@ namespace Valnenix.digiDevice
                 if (this.identity == null)
                 {
                     this.identity = new CardReaderIdentity(ObveRix.Utilities.Hid.SerialNumberString(connection.ConnectionPath),
-                        new CardReaderIdentityRefresh(() => connection.ExecuteCommand(Protocol.ConfigRead(1))));
+                        new CardReaderIdentityRefresh(() => connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceIdentity))));
                 }
                 return this.identity;
             }
@@ -261,7 +261,7 @@ namespace Valnenix.digiDevice
                     switch (Identity.DeviceType)
                     {
                         case DeviceTypes.digifob:
-                            byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(6));
+                            byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.LanguagesVersion));
                             languagesVersion = new FirmwareVersion(data);
                             break;
                         case DeviceTypes.digicard2:
@@ -293,7 +293,7 @@ namespace Valnenix.digiDevice
                 if (deviceConfiguration == null)
                 {
                     DeviceTypes deviceType = Identity.DeviceType;
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(2));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceConfiguration));
                     if (deviceType == DeviceTypes.digifob)
                     {
                         deviceConfiguration = new digifobConfiguration(data);
@@ -307,7 +307,7 @@ namespace Valnenix.digiDevice
             }
             set
             {
-                connection.ExecuteCommand(Protocol.ConfigWrite(2, value.ToBytes()));
+                connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.DeviceConfiguration, value.ToBytes()));
                 deviceConfiguration = value;
             }
         }
@@ -321,10 +321,10 @@ namespace Valnenix.digiDevice
             {
                 if (languages == null)
                 {
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(5));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceLanguages));
                     languages = new CardReaderLanguages(data, new SetConfiguration((bytes) =>
                     {
-                        connection.ExecuteCommand(Protocol.ConfigWrite(5, bytes));
+                        connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.DeviceLanguages, bytes));
                     }));
                 }
                 return languages;
@@ -405,7 +405,7 @@ namespace Valnenix.digiDevice
                     UploadFile(fs);
                     // The version is recorded only after UploadFile returns, so a failed upload
                     // leaves the stored version unchanged.
-                    connection.ExecuteCommand(Protocol.ConfigWrite(6, new byte[] { major, minor, 0x20 }));
+                    connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.LanguagesVersion, new byte[] { major, minor, 0x20 }));
                     // Clearing the cache makes the next LanguagesVersion read fetch the new value
                     // from config 6.
                     languagesVersion = null;
@@ -545,14 +545,14 @@ namespace Valnenix.digiDevice
             {
                 if (companyCardId == null)
                 {
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(124));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.CompanyCardIdentification));
                     companyCardId = new CompanyCardId(data);
                 }
                 return companyCardId;
             }
             set
             {
-                connection.ExecuteCommand(Protocol.ConfigWrite(124, value.ToBytes()));
+                connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.CompanyCardIdentification, value.ToBytes()));
                 companyCardId = value;
             }
         }
@@ -566,14 +566,14 @@ namespace Valnenix.digiDevice
             {
                 if (serverConfiguration == null)
                 {
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(64));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.ServerConfiguration));
                     serverConfiguration = new ServerConfiguration(data);
                 }
                 return serverConfiguration;
             }
             set
             {
-                connection.ExecuteCommand(Protocol.ConfigWrite(64, value.ToBytes()));
+                connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.ServerConfiguration, value.ToBytes()));
                 serverConfiguration = value;
             }
         }
@@ -587,14 +587,14 @@ namespace Valnenix.digiDevice
             {
                 if (wifiConnection == null)
                 {
-                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(80));
+                    byte[] data = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.Wifi));
                     wifiConnection = new WiFiConnection(data);
                 }
                 return wifiConnection;
             }
             set
             {
-                connection.ExecuteCommand(Protocol.ConfigWrite(80, value.ToBytes()));
+                connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.Wifi, value.ToBytes()));
                 wifiConnection = value;
             }
         }

@@ -133,7 +133,7 @@ namespace Valnenix.digiDevice
       {
         // The identity is read lazily through the delegate, using config section 1.
         if (this.identity == null)
-          this.identity = new DeviceIdentity(delegate { return this.connection.ExecuteCommand(Protocol.ConfigRead(1)); });
+          this.identity = new DeviceIdentity(delegate { return this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceIdentity)); });
         return this.identity;
       }
       set
@@ -168,7 +168,7 @@ namespace Valnenix.digiDevice
             case DeviceTypes.iTrack:
               return null;
             case DeviceTypes.digifob:
-              byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)6/* languages */));
+              byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.LanguagesVersion));
               this.languagesVersion = new FirmwareVersion(bytes);
               break;
             default:
@@ -873,7 +873,7 @@ namespace Valnenix.digiDevice
     {
       // After a reset, the device status is read and written back as all zeros. Devices without
       // that section throw DigiDeviceException, which is ignored.
-      this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)255/* factory reset */, new byte[1]));
+      this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.FactoryReset, new byte[1]));
       // reset device status
       try
       {
@@ -893,7 +893,7 @@ namespace Valnenix.digiDevice
         // This getter always reads the device again and replaces the cached value. The device type
         // chooses the subclass that parses the bytes.
         DeviceTypes deviceType = this.Identity.DeviceType;
-        byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)2/* device configuration */));
+        byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceConfiguration));
         switch (deviceType)
         {
           case DeviceTypes.digifobpro:
@@ -944,7 +944,7 @@ namespace Valnenix.digiDevice
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)2/* device configuration */, value.ToBytes()));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.DeviceConfiguration, value.ToBytes()));
         this.deviceConfiguration = value;
       }
     }
@@ -952,11 +952,11 @@ namespace Valnenix.digiDevice
     {
       get 
       {
-        return this.connection.ExecuteCommand(Protocol.ConfigRead((byte)3/* device status */, 0)); 
+        return this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceStatus, 0)); 
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)3/* device status */, value));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.DeviceStatus, value));
       }
     }
 
@@ -975,29 +975,29 @@ namespace Valnenix.digiDevice
           (
               delegate(byte position, WiFiConnection wifi, LANConnection lan, ServerConfiguration server, ProxyServer proxy)
               {
-                this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)116/* WiFi SSIDs */, position, wifi.ToBytes()));
-                this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)114/* WiFi configurations */, position, lan.ToBytes()));
-                this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)113/* WiFi servers */, position, server.ToBytes()));
-                this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)115/* WiFi proxies */, position, proxy.ToBytes()));
+                this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.IndexedSections.WiFi, position, wifi.ToBytes()));
+                this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.IndexedSections.LAN, position, lan.ToBytes()));
+                this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.IndexedSections.Server, position, server.ToBytes()));
+                this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.IndexedSections.Proxy, position, proxy.ToBytes()));
               },
               delegate
               {
                 // Clearing blanks only the SSIDs in slots 0-9. The other sections keep their
                 // contents.
                 for (byte i = 0; i < 10; i++)
-                  this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)116/* WiFi SSIDs */, i, (new WiFiConnection()).ToBytes()));
+                  this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.IndexedSections.WiFi, i, (new WiFiConnection()).ToBytes()));
               },
               delegate(byte position)
               {
                 // retrieve the parameters
-                WiFiConnection wifi = new WiFiConnection(this.connection.ExecuteCommand(Protocol.ConfigRead((byte)116/* WiFi SSIDs */, position)));
+                WiFiConnection wifi = new WiFiConnection(this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.IndexedSections.WiFi, position)));
                 // An invalid SSID slot gets default LAN, server and proxy settings, and its other
                 // three sections are not read.
                 if (wifiAccessPoints.IsValid(wifi))
                 {
-                  LANConnection lan = new LANConnection(this.connection.ExecuteCommand(Protocol.ConfigRead((byte)114/* WiFi configurations */, position)));
-                  ServerConfiguration server = new ServerConfiguration(this.connection.ExecuteCommand(Protocol.ConfigRead((byte)113/* WiFi servers */, position)));
-                  ProxyServer proxy = new ProxyServer(this.connection.ExecuteCommand(Protocol.ConfigRead((byte)115/* WiFi proxies */, position)));
+                  LANConnection lan = new LANConnection(this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.IndexedSections.LAN, position)));
+                  ServerConfiguration server = new ServerConfiguration(this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.IndexedSections.Server, position)));
+                  ProxyServer proxy = new ProxyServer(this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.IndexedSections.Proxy, position)));
                   wifiAccessPoints.InsertAt(position, wifi, lan, server, proxy);
                 }
                 else
@@ -1014,14 +1014,14 @@ namespace Valnenix.digiDevice
       {
         if (this.wifiAccessPoint == null)
         {
-          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)81/* selected WiFi SSID */));
+          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.WiFiAccessPoint));
           this.wifiAccessPoint = new WiFiAccessPoint(bytes);
         }
         return this.wifiAccessPoint;
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)81/* selected WiFi SSID */, value.ToBytes()));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.WiFiAccessPoint, value.ToBytes()));
         this.wifiAccessPoint = value;
       }
     }
@@ -1031,14 +1031,14 @@ namespace Valnenix.digiDevice
       {
         if (this.lanConnection == null)
         {
-          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)65/* LAN connection */));
+          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.LANConnection));
           this.lanConnection = new LANConnection(bytes);
         }
         return this.lanConnection;
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)65/* LAN connection */, value.ToBytes()));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.LANConnection, value.ToBytes()));
         this.lanConnection = value;
       }
     }
@@ -1102,13 +1102,13 @@ namespace Valnenix.digiDevice
       byte[] networkInfo = new byte[] { };
       // it seems that Gr35 may not be present, but there is no way of determining this without issuing it
       // and handling the DigiDeviceException
-      networkInfo = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)112/* Modem network info */));
+      networkInfo = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.MobileNetworkInfo));
 
       byte[] simNumber = new byte[] { };
       try
       {
         // if Gr35, will return; else exception thrown
-        simNumber = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)118/* Gr35 UID1 */));
+        simNumber = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.SIMNumber));
       }
       catch (DigiDeviceException)
       { }
@@ -1117,7 +1117,7 @@ namespace Valnenix.digiDevice
       try
       {
         // if Gr35, will return; else exception thrown
-        imeiNumber = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)119/* Gr35 UID2 */));
+        imeiNumber = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.IMEINumber));
       }
       catch (DigiDeviceException)
       { }
@@ -1130,14 +1130,14 @@ namespace Valnenix.digiDevice
       {
         if (this.proxyServer == null)
         {
-          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)79/* GPS download proxy */));
+          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.ProxyServer));
           this.proxyServer = new ProxyServer(bytes);
         }
         return this.proxyServer;
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)79/* GPS download proxy */, value.ToBytes()));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.ProxyServer, value.ToBytes()));
         this.proxyServer = value;
       }
     }
@@ -1147,14 +1147,14 @@ namespace Valnenix.digiDevice
       {
         if (this.serverConfiguration == null)
         {
-          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)64/* transport system server */));
+          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.ServerConfiguration));
           this.serverConfiguration = new ServerConfiguration(bytes);
         }
         return this.serverConfiguration;
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)64/* transport system server */, value.ToBytes()));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.ServerConfiguration, value.ToBytes()));
         this.serverConfiguration = value;
       }
     }
@@ -1164,14 +1164,14 @@ namespace Valnenix.digiDevice
       {
         if (this.fileForwardingServer == null)
         {
-          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)64/* transport system server */));
+          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.ServerConfiguration));
           this.fileForwardingServer = new ServerConfiguration(bytes);
         }
         return this.fileForwardingServer;
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)64/* transport system server */, value.ToBytes()));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.ServerConfiguration, value.ToBytes()));
         this.fileForwardingServer = value;
       }
     }
@@ -1181,14 +1181,14 @@ namespace Valnenix.digiDevice
       {
         if (this.wifiConnection == null)
         {
-          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)80/* selected WiFi configuration */));
+          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.Wifi));
           this.wifiConnection = new WiFiConnection(bytes);
         }
         return this.wifiConnection;
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)80/* selected WiFi configuration */, value.ToBytes()));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.Wifi, value.ToBytes()));
         this.wifiConnection = value;
       }
     }
@@ -1201,7 +1201,7 @@ namespace Valnenix.digiDevice
           this.wifiConnections = new WiFiConnections();
           for (byte index = 0; index < 16; index++)
           {
-            WiFiConnection wifiConnection = new WiFiConnection(this.connection.ExecuteCommand(Protocol.ConfigRead((byte)116/* WiFi SSIDs */, index)));
+            WiFiConnection wifiConnection = new WiFiConnection(this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.IndexedSections.WiFi, index)));
             // The first empty SSID ends the list, which is why the setter blanks the slots that
             // are not used.
             if (string.IsNullOrEmpty(wifiConnection.SSID)) break;
@@ -1215,14 +1215,14 @@ namespace Valnenix.digiDevice
         byte index = 0;
         foreach (WiFiConnection wifiConnection in value)
         {
-          this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)116/* WiFi SSIDs */, index, wifiConnection.ToBytes()));
+          this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.IndexedSections.WiFi, index, wifiConnection.ToBytes()));
           index++;
         }
         // Unused slots up to 16 are written as 194 zero bytes, so that a later read stops at the
         // list's end.
         while (index < 16)
         {
-          this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)116/* WiFi SSIDs */, index, new byte[194]));
+          this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.IndexedSections.WiFi, index, new byte[194]));
           index++;
         }
         this.wifiConnections = value;
@@ -1234,12 +1234,12 @@ namespace Valnenix.digiDevice
       {
         if (this.fileForwarding == null)
         {
-          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)32/* file forwarding */));
+          byte[] bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.FileForwarding));
           this.fileForwarding = new FileForwarding(bytes);
           // One name is read from section 33 for each parameter index.
           for (byte i = 0; i < this.fileForwarding.FileForwardingParameters.Length; i++)
           {
-            bytes = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)33/* transport system names */, i));
+            bytes = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.FileForwardingParamValues, i));
             this.fileForwarding.FileForwardingParameters[i].Value = ByteArray.ToIA5String(bytes);
           }
         }
@@ -1247,13 +1247,13 @@ namespace Valnenix.digiDevice
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)32/* file forwarding */, value.ToBytes()));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.FileForwarding, value.ToBytes()));
         for (byte i = 0; i < value.FileForwardingParameters.Length; i++)
         {
           // Each name is written as a fixed 128-byte record, zero padded after the IA5 text.
           ByteArray data = new ByteArray(128);
           data.SetRange(0, ByteArray.FromIA5String(value.FileForwardingParameters[i].Value));
-          this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)33/* transport system names */, i, data.ToBytes()));
+          this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.FileForwardingParamValues, i, data.ToBytes()));
         }
         this.fileForwarding = value;
       }
@@ -1296,19 +1296,19 @@ namespace Valnenix.digiDevice
         if (this.vuDownloadOptions == null)
         {
           this.vuDownloadOptions = new VUDownloadOptions();
-          byte[] data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)16/* VU download latest */));
+          byte[] data = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.VULatest));
           this.vuDownloadOptions.LatestBytes = data;
-          data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)17/* VU download all */));
+          data = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.VUAll));
           this.vuDownloadOptions.AllBytes = data;
-          data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)18/* VU download custom */));
+          data = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.VUCustom));
           this.vuDownloadOptions.CustomBytes = data;
-          data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)19/* VU download special */));
+          data = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.VUSpecial));
           this.vuDownloadOptions.Special = data;
           // Section 20 is read only on devices that support date ranges. Otherwise
           // DownloadDateRangeBytes is left unset.
           if (this.IsFeatureSupported(Feature.VUDownloadDateRange))
           {
-            data = this.connection.ExecuteCommand(Protocol.ConfigRead((byte)20/* VU download date range */));
+            data = this.connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.VUDownloadDateRange));
             this.vuDownloadOptions.DownloadDateRangeBytes = data;
           }
         }
@@ -1316,14 +1316,14 @@ namespace Valnenix.digiDevice
       }
       set
       {
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)16/* VU download latest */, value.LatestBytes));
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)17/* VU download all */, value.AllBytes));
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)18/* VU download custom */, value.CustomBytes));
-        this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)19/* VU download special */, value.Special));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.VULatest, value.LatestBytes));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.VUAll, value.AllBytes));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.VUCustom, value.CustomBytes));
+        this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.VUSpecial, value.Special));
         // This guard matches the getter, so section 20 is never written to a device that lacks it.
         if (this.IsFeatureSupported(Feature.VUDownloadDateRange))
         {
-          this.connection.ExecuteCommand(Protocol.ConfigWrite((byte)20/* VU download date range */, value.DownloadDateRangeBytes));
+          this.connection.ExecuteCommand(Protocol.ConfigWrite(Protocol.ConfigSections.VUDownloadDateRange, value.DownloadDateRangeBytes));
         }
         this.vuDownloadOptions = value;
       }

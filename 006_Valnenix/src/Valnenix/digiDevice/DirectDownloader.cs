@@ -265,7 +265,7 @@ namespace Valnenix.digiDevice
             try
             {
                 connection.ExecuteCommand(Protocol.AskAcknowledge());
-                var r = connection.ExecuteCommand(Protocol.ConfigRead((byte)1));
+                var r = connection.ExecuteCommand(Protocol.ConfigRead(Protocol.ConfigSections.DeviceIdentity));
                 this.Identity = new DeviceIdentity(r);
             }
             catch (DigiDeviceException)

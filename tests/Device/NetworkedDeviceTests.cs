@@ -98,10 +98,9 @@ namespace digiCentral.Tests.Device
                     Assert.Equal("2.05b.7", device.FirmwareVersion.ToString());
 
                     // Split-file instructions are refused until the device has authenticated with
-                    // the answer to the time in the Hi reply (the library's own Numeric cipher).
+                    // the answer to the time in the Hi reply (the same Numeric cipher as the service's).
                     Assert.Equal(Packet(0xAF), Exchange(stream, Packet(0x8E, 0, 0, 0, 1)));
-                    var numeric = typeof(NetworkedDevice).Assembly.GetType("ObveRix.Cryptography.Numeric");
-                    var answer = (string)numeric.GetMethod("Encrypt", new[] { typeof(int) }).Invoke(null, new object[] { hi[5] << 16 | hi[6] << 8 | hi[7] });
+                    var answer = Service.ServiceHost.AuthenticationAnswer(hi.Skip(4).ToArray());
                     Assert.Equal(Packet(0xA0), Exchange(stream, Packet(0xD4, answer.Select(c => (byte)c).ToArray())));
                     device.FileProgress += (s, e) => progress.Add(e);
                     device.ArchiveComplete += (s, e) => { archived = e; archivedLength = new FileInfo(e.TempFile).Length; };

@@ -38,7 +38,7 @@ namespace digiCentral.DataStore.XML
                 Authorised = result.Authorised;
                 // A null host info keeps the value read from the file.
                 HostInfo = hostInfo ?? result.HostInfo;
-                ErrorMessage = "";
+                ErrorMessage = result.ErrorMessage;
                 Save();
             }
             else

@@ -75,6 +75,12 @@ namespace digiCentral.Tests.DataStoreXML
             card.Open("1", "key-auth", null);
             Assert.Equal(new DateTime(2025, 5, 6, 7, 8, 9, DateTimeKind.Utc), card.FirstUse.ToUniversalTime());
 
+            // A stored but unauthorised card keeps its error when it comes back.
+            var unauthorised = Path.Combine(Settings.Default.CompanyCardFolder, "key-unauth.xml");
+            File.WriteAllText(unauthorised, "<CompanyCard><Key>key-unauth</Key><Authorised>false</Authorised><ErrorMessage>E8</ErrorMessage></CompanyCard>");
+            ServiceDataStore.Get<CompanyCardBase>("CompanyCard").Available("1", "key-unauth");
+            Assert.Equal(new[] { "E8" }, Read(unauthorised, "ErrorMessage"));
+
             ServiceDataStore.Get<CompanyCardBase>("CompanyCard").Error("1", "key-unknown", "E7", "host-2");
             Assert.False(File.Exists(Path.Combine(Settings.Default.CompanyCardFolder, "key-unknown.xml")));
         }

@@ -127,15 +127,18 @@ namespace Valnenix.digiDevice
                 }
                 this.connections.Remove(ipAddress);
 
-                if (this.devices.ContainsKey(ipAddress))
+                lock (this.devices)
                 {
-                    NetworkedDevice device = devices[ipAddress];
+                    if (this.devices.ContainsKey(ipAddress))
+                    {
+                        NetworkedDevice device = devices[ipAddress];
 
-                    device.Close();
-                    device.IdentityReceived -= new EventHandler(NetworkedDevice_IdentityReceived);
-                    this.devices.Remove(ipAddress);
+                        device.Close();
+                        device.IdentityReceived -= new EventHandler(NetworkedDevice_IdentityReceived);
+                        this.devices.Remove(ipAddress);
 
-                    OnNetworkedDeviceDisconnected(new NetworkedDeviceConnectionEventArgs(device));
+                        OnNetworkedDeviceDisconnected(new NetworkedDeviceConnectionEventArgs(device));
+                    }
                 }
             }
         }
@@ -223,7 +226,10 @@ namespace Valnenix.digiDevice
 
                             device = new NetworkedDevice(address, client, workingDirectory);
                             device.IdentityReceived += new EventHandler(NetworkedDevice_IdentityReceived);
-                            this.devices.Add(device.IPAddress, device);
+                            lock (this.devices)
+                            {
+                                this.devices.Add(device.IPAddress, device);
+                            }
 
                             break;
                         }
@@ -248,7 +254,10 @@ namespace Valnenix.digiDevice
                     {
                         device.Close();
                         device.IdentityReceived -= new EventHandler(NetworkedDevice_IdentityReceived);
-                        this.devices.Remove(device.IPAddress);
+                        lock (this.devices)
+                        {
+                            this.devices.Remove(device.IPAddress);
+                        }
                         OnNetworkedDeviceDisconnected(new NetworkedDeviceConnectionEventArgs(device));
                         break;
                     }
